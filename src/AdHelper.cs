@@ -1,0 +1,77 @@
+using UnityEngine;
+
+/// <summary>
+/// Hides every renderer, canvas, coin and light blinker while a full-screen ad plays, then
+/// re-enables exactly those objects.
+/// </summary>
+public static class AdHelper 
+{
+	private static Renderer[] AllRects;
+	private static Canvas[] AllCanvas;
+	private static BCoinPickup[] AllCoins;
+	private static BLightsBlinker[] AllLights;
+	
+	public static void DisableRendering()
+	{
+		// Only objects active at this moment are captured; anything spawned during the ad is not
+		// touched by EnableRendering.
+		AllRects = GameObject.FindObjectsOfType<Renderer>();
+		AllCanvas = GameObject.FindObjectsOfType<Canvas>();
+		AllCoins = GameObject.FindObjectsOfType<BCoinPickup>();
+		AllLights = GameObject.FindObjectsOfType<BLightsBlinker>();
+		for (int i = 0; i < AllRects.Length; i++)
+		{
+			AllRects[i].enabled = false;
+		}
+		for (int i = 0; i < AllCanvas.Length; i++)
+		{
+			AllCanvas[i].enabled = false;
+		}
+		for (int i = 0; i < AllCoins.Length; i++)
+		{
+			AllCoins[i].enabled = false;
+		}
+		for (int i = 0; i < AllLights.Length; i++)
+		{
+			AllLights[i].enabled = false;
+		}
+
+	}
+
+	public static void EnableRendering()
+	{
+		// Without a prior DisableRendering this does nothing, so a repeated call is harmless.
+		if (AllRects == null)
+			return;
+
+		for (int i = 0; i < AllRects.Length; i++)
+		{
+			// Objects destroyed while the ad was showing compare to null and are skipped.
+			if (AllRects[i] != null)
+				AllRects[i].enabled = true;
+		}
+		for (int i = 0; i < AllCanvas.Length; i++)
+		{
+			if (AllCanvas[i] != null)
+				AllCanvas[i].enabled = true;
+		}
+		for (int i = 0; i < AllCoins.Length; i++)
+		{
+			if (AllCoins[i] != null)
+				AllCoins[i].enabled = true;
+		}
+		for (int i = 0; i < AllLights.Length; i++)
+		{
+			if (AllLights[i] != null)
+				AllLights[i].enabled = true;
+		}
+
+		// Clearing the arrays makes a second EnableRendering a no-op and releases the references.
+		AllRects = null;
+		AllCanvas = null;
+		AllCoins = null;
+		AllLights = null;
+
+	}
+
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class BGameplayInputCallbackManager : MonoBehaviour
+{	
+	public void OnLeftButtonClicked()
+	{
+		if (BGameStateManager.PlayerAllowedToPlay)
+		{
+            Player.MoveLeft();
+        }
+	}
+
+	public void OnRightButtonClicked()
+	{
+		if (BGameStateManager.PlayerAllowedToPlay)
+		{
+            Player.MoveRight();
+        }    
+    }	
+}
