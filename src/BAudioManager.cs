@@ -179,7 +179,7 @@ public class BAudioManager : MonoBehaviour {
 		}
 	}
 
-	public IEnumerator PlayMusic(AudioClip _song, AudioClip _songIntro, float _introPercentToStartLoop, float _volume = 1f)
+	public IEnumerator PlayMusic(AudioClip _song, AudioClip _songIntro = null, float _introPercentToStartLoop = 0, float _volume = 1f)
 	{
 		double delay = 0;
 		if(_songIntro != null)

@@ -43,7 +43,9 @@ public class BDebugCharSelectDropdown : MonoBehaviour
 
 	public void UpdateSkin()
 	{
-	    
+	    Skin skin = System.Enum.GetValues(typeof(Skin)).Cast<Skin>().ElementAt(charSelectDropdown.value);
+	    Player.UnlockSkin(skin);
+	    Player.EquipSkinIfUnlocked(skin);
 	}
 	#endregion
 }

@@ -113,15 +113,14 @@ public class BGameCenterManager : MonoBehaviour
     {
             if (!BDebugCallback.HideSDKLogs)
                 Debug.Log("High Score reported");
+            Social.ReportScore(ScoreManager.BestScore, "highscore", ProcessScoreReported);
     }
 
-    /// <summary>
-    /// Progress is only logged; nothing is sent to the platform.
-    /// </summary>
-    public static void ReportProgress(string _achid, double _progress)
+    public static void ReportProgress(string _achid, double _progress = 100)
     {
         if (!BDebugCallback.HideSDKLogs)
             Debug.Log("Progress of " + _achid + " reported at " + _progress);
+        Social.ReportProgress(_achid, _progress, ProcessProgressReported);
     }
 
     public static void CheckCharAchievements()

@@ -17,7 +17,7 @@ public class ObjectPool
 
 	private readonly LinkedList<GameObject> pool = new LinkedList<GameObject>();
 
-    public ObjectPool( Func<GameObject> _creator, Action<GameObject, GameObject> _initializer )
+    public ObjectPool( Func<GameObject> _creator, Action<GameObject, GameObject> _initializer = null )
     {
         if( _creator == null )
         {

@@ -71,7 +71,6 @@ public class PathVector
 
     public bool ContainsPoint(int _x, int _y)
     {
-        // Always returns false whatever the point.
-        return false;
+        return Path.Contains(new IntVector(_x, _y));
     }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the data holders of a block motion.
+/// </summary>
+public interface IMotionPacket
+{
+}

@@ -1,0 +1,1 @@
+namespace YieldInstructionSpace { internal static class Unused { } }
