@@ -19,7 +19,7 @@ public class BDifficultyManager : MonoBehaviour
         new Difficulty
         {
             AllowedHazards = new Hazards { Spikes = true, SpikesDifficulty = 1f, TurretDifficulty = 1f, SlimeDifficulty = 1f, IncomingDifficulty = 1f },
-            Generation = new GenerationValues { Forks = 5, MinSlope = 1f, MaxSlope = 1.5f, MinRowsBeforeFork = 4, MaxRowsBeforeFork = 6, MinAddHeight = 1, MaxAddHeight = 3 },
+            Generation = new GenerationValues { Forks = 5, MinSlope = .5f, MaxSlope = 1f, MinRowsBeforeFork = 4, MaxRowsBeforeFork = 6, MinAddHeight = 1, MaxAddHeight = 3 },
             ElevatorChance = new ChanceRange(.03f, .06f), HighRiskHighRewardChance = new ChanceRange(.1f, .25f),
             Crystal2Chance = new ChanceRange(0f, .08f), Crystal3Chance = new ChanceRange(0f, .03f),
             SpikeChance = new ChanceRange(.03f, .08f), TurretChance = new ChanceRange(0f, 0f), KeyMinY = 10
@@ -27,7 +27,7 @@ public class BDifficultyManager : MonoBehaviour
         new Difficulty
         {
             AllowedHazards = new Hazards { Spikes = true, Turret = true, Slime = true, SpikesDifficulty = 1.1f, TurretDifficulty = 1f, SlimeDifficulty = 1f, IncomingDifficulty = 1f },
-            Generation = new GenerationValues { Forks = 5, MinSlope = 1f, MaxSlope = 2f, MinRowsBeforeFork = 4, MaxRowsBeforeFork = 7, MinAddHeight = 1, MaxAddHeight = 3 },
+            Generation = new GenerationValues { Forks = 5, MinSlope = .5f, MaxSlope = 1f, MinRowsBeforeFork = 4, MaxRowsBeforeFork = 7, MinAddHeight = 1, MaxAddHeight = 3 },
             ElevatorChance = new ChanceRange(.04f, .08f), HighRiskHighRewardChance = new ChanceRange(.15f, .3f),
             Crystal2Chance = new ChanceRange(.05f, .12f), Crystal3Chance = new ChanceRange(.02f, .06f),
             SpikeChance = new ChanceRange(.05f, .1f), TurretChance = new ChanceRange(.02f, .05f), KeyMinY = 10
@@ -35,7 +35,7 @@ public class BDifficultyManager : MonoBehaviour
         new Difficulty
         {
             AllowedHazards = new Hazards { Spikes = true, Turret = true, Slime = true, Incoming = true, SpikesDifficulty = 1.2f, TurretDifficulty = 1.1f, SlimeDifficulty = 1.1f, IncomingDifficulty = 1f },
-            Generation = new GenerationValues { Forks = 6, MinSlope = 1f, MaxSlope = 2f, MinRowsBeforeFork = 5, MaxRowsBeforeFork = 8, MinAddHeight = 1, MaxAddHeight = 4 },
+            Generation = new GenerationValues { Forks = 6, MinSlope = .6f, MaxSlope = 1f, MinRowsBeforeFork = 5, MaxRowsBeforeFork = 8, MinAddHeight = 1, MaxAddHeight = 4 },
             ElevatorChance = new ChanceRange(.05f, .08f), HighRiskHighRewardChance = new ChanceRange(.2f, .35f),
             Crystal2Chance = new ChanceRange(.08f, .15f), Crystal3Chance = new ChanceRange(.04f, .08f),
             SpikeChance = new ChanceRange(.06f, .12f), TurretChance = new ChanceRange(.03f, .06f), KeyMinY = 10
@@ -43,7 +43,7 @@ public class BDifficultyManager : MonoBehaviour
         new Difficulty
         {
             AllowedHazards = new Hazards { Spikes = true, Turret = true, Slime = true, Incoming = true, SpikesDifficulty = 1.35f, TurretDifficulty = 1.25f, SlimeDifficulty = 1.2f, IncomingDifficulty = 1.2f },
-            Generation = new GenerationValues { Forks = 6, MinSlope = 1.2f, MaxSlope = 2.5f, MinRowsBeforeFork = 5, MaxRowsBeforeFork = 8, MinAddHeight = 2, MaxAddHeight = 4 },
+            Generation = new GenerationValues { Forks = 6, MinSlope = .7f, MaxSlope = 1f, MinRowsBeforeFork = 5, MaxRowsBeforeFork = 8, MinAddHeight = 2, MaxAddHeight = 4 },
             ElevatorChance = new ChanceRange(.05f, .1f), HighRiskHighRewardChance = new ChanceRange(.25f, .4f),
             Crystal2Chance = new ChanceRange(.1f, .2f), Crystal3Chance = new ChanceRange(.05f, .1f),
             SpikeChance = new ChanceRange(.08f, .14f), TurretChance = new ChanceRange(.04f, .08f), KeyMinY = 10
@@ -120,8 +120,8 @@ public class BDifficultyManager : MonoBehaviour
 
     /// <summary>
     /// Fork levels of the chunk tree, a chunk's slope (rows per column) and rows, and the
-    /// breakable rows stacked under each top. MinAddHeight must reach MaxSlope - 1 rounded up so a
-    /// neighbouring column can be climbed by breaking.
+    /// breakable rows stacked under each top. A move climbs one row at most, so slopes above 1
+    /// outrun the player.
     /// </summary>
     public class GenerationValues
     {

@@ -33,14 +33,13 @@ public class DoorBlock : EnterableBlock
     }
 
     /// <summary>
-    /// The null check makes repeated calls load once.
+    /// Repeated calls load once (again only if the loaded prefab was destroyed).
     /// </summary>
     public static void LoadResources()
     {
         if (DoorPool == null)
-        {
             DoorPool = new ObjectPool(createBlock, initBlock);
+        if (!prefab)
             prefab = Resources.Load<GameObject>("Prefabs/Environments/DoorPrefab");
-        }
     }
 }

@@ -25,6 +25,7 @@ namespace Area730.Notifications {
 	public static class AndroidNotifications {
 		/// <summary>Pending notifications; scheduling an id again replaces the earlier one.</summary>
 		public static readonly List<Notification> Scheduled = new List<Notification>();
+		static AndroidNotifications() { UnityEngine.Engine.OnReset += Scheduled.Clear; }
 		public static void scheduleNotification(Notification n) { Scheduled.RemoveAll(x => x.Id == n.Id); Scheduled.Add(n); }
 		public static void cancelAll() => Scheduled.Clear();
 		/// <summary>Clears posted notifications from the tray; none are posted here.</summary>

@@ -3,5 +3,6 @@ using System.Collections.Generic;
 
 public static class AnalyticsRecorder {
 	public static readonly List<string> Events = new List<string>();
+	static AnalyticsRecorder() { UnityEngine.Engine.OnReset += Events.Clear; }
 	public static void RecordEvent(string name) => Events.Add(name);
 }

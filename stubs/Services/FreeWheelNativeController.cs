@@ -18,7 +18,9 @@ public class FreeWheelNativeController {
 	bool ready;
 	FreeWheelNativePump pump;
 
-	/// <summary>Registers a fresh stand-in for both Java classes (call at start and after Engine.Reset).</summary>
+	/// <summary>Registers a fresh stand-in for both Java classes; done when the stand-ins load and on every Engine.Reset.</summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Load() { Install(); Engine.OnReset += () => Install(); }
 	public static FreeWheelNativeController Install() {
 		Current = new FreeWheelNativeController();
 		AndroidJavaClass.Register(JavaClass, Current);

@@ -7,9 +7,9 @@ using System.Reflection;
 namespace UnityEngine {
 	public class AndroidJavaObject : IDisposable {
 		/// <summary>The C# object standing in for the Java one (null if none is registered).</summary>
-		public readonly object StandIn;
+		internal readonly object StandIn;
 		internal readonly string className;
-		public AndroidJavaObject(object standIn) { StandIn = standIn; }
+		internal AndroidJavaObject(object standIn) { StandIn = standIn; }
 		internal AndroidJavaObject(string className, object standIn) { this.className = className; StandIn = standIn; }
 		public void Dispose() { }
 	}

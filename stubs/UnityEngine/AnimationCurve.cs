@@ -15,6 +15,7 @@ namespace UnityEngine {
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys { get => (Keyframe[])k.Clone(); set { k = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); } }
 		public int length => k.Length;
+		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) { return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)); }
 		/// <summary>Value at time t; clamped to the first/last key outside their range.</summary>
 		public float Evaluate(float t) {
 			if (k.Length == 0) return 0;

@@ -10,7 +10,7 @@ namespace UnityEngine {
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) {
+		internal static Object Clone(Object original, Vector3? pos, Quaternion? rot) {
 			if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			var srcRoot = original as GameObject ?? (original as Component)?.go;
 			if ((object)srcRoot == null) { var o = original.ShallowCopy(); o.name = original.name + "(Clone)"; return o; }
@@ -21,7 +21,6 @@ namespace UnityEngine {
 			foreach (var (s, d) in pairs)
 				for (int i = 0; i < s.components.Count; i++) CopyFields(s.components[i], d.components[i], map);
 			var t = root.transform;
-			if (parent != null) t.SetParent(parent, worldStays && !pos.HasValue);
 			if (pos.HasValue) t.position = pos.Value;
 			if (rot.HasValue) t.rotation = rot.Value;
 			foreach (var (s, d) in pairs) { d.isAsset = false; Registry.Register(d); }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame): coroutines resumed by the stepped frame loop.
+// Stand-in for the Unity engine (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame): coroutines resumed by the stepped frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,11 +11,6 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : YieldInstruction {
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float time) { seconds = time; }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction {
@@ -23,7 +18,7 @@ namespace UnityEngine {
 		internal IEnumerator root;
 		internal string method;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal enum Wait { Frame, Seconds, Realtime, EndOfFrame, Routine }
+		internal enum Wait { Frame, Seconds, EndOfFrame, Routine }
 		internal Wait wait;
 		internal float until;
 		internal int frame;
@@ -68,7 +63,6 @@ namespace UnityEngine {
 				c.frame = Engine.FrameCount; c.atEnd = Engine.InEndOfFrame; c.wait = Coroutine.Wait.Frame;
 				switch (y) {
 					case WaitForSeconds w: c.wait = Coroutine.Wait.Seconds; c.until = Time.time + w.seconds; break;
-					case WaitForSecondsRealtime w: c.wait = Coroutine.Wait.Realtime; c.until = Time.realtimeSinceStartup + w.seconds; break;
 					case WaitForEndOfFrame _: c.wait = Coroutine.Wait.EndOfFrame; break;
 					case Coroutine r when !r.done: c.wait = Coroutine.Wait.Routine; r.waiters.Add(c); break;
 				}
@@ -86,7 +80,6 @@ namespace UnityEngine {
 				switch (c.wait) {
 					case Coroutine.Wait.Frame: ready = !endOfFrame && later; break;
 					case Coroutine.Wait.Seconds: ready = !endOfFrame && later && Time.time >= c.until - 1e-4f; break;
-					case Coroutine.Wait.Realtime: ready = !endOfFrame && later && Time.realtimeSinceStartup >= c.until - 1e-4f; break;
 					case Coroutine.Wait.EndOfFrame: ready = endOfFrame && (later || !c.atEnd); break;
 					default: ready = false; break;
 				}

@@ -96,15 +96,13 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime => Engine.FrameTime * timeScale;
 		public static float unscaledDeltaTime => Engine.FrameTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount => Engine.FrameCount;
-		internal static void Advance() { time += deltaTime; unscaledTime += Engine.FrameTime; realtimeSinceStartup += Engine.FrameTime; }
-		internal static void Reset() { time = unscaledTime = realtimeSinceStartup = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
+		internal static void Advance() { time += deltaTime; realtimeSinceStartup += Engine.FrameTime; }
+		internal static void Reset() { time = realtimeSinceStartup = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
 	}
 
 	/// <summary>Every object in the scene (not prefab templates), in creation order.</summary>

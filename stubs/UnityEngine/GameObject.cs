@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.GameObject, SendMessageOptions): components, activation with OnEnable/OnDisable, tags, Find, messages.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -124,11 +123,6 @@ namespace UnityEngine {
 			for (var t = transform; t != null; t = t.parentT) { var c = t.go.GetComponent(type); if (c != null) return c; }
 			return null;
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) {
-			var l = new List<Component>();
-			for (var t = transform; t != null; t = t.parentT) if (includeInactive || t.go.ActiveChain) l.AddRange(t.go.Find(typeof(T), true));
-			return ToArray<T>(l);
-		}
 
 		List<Component> Find(Type type, bool self, bool includeInactive = true) {
 			var gs = new List<GameObject>();
@@ -161,7 +155,6 @@ namespace UnityEngine {
 			foreach (var g in Registry.Objects) if (g.live && g._tag == tag) return g;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Registry.Objects.FindAll(g => g.live && g._tag == tag).ToArray();
 
 		// ---- messages ----
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
@@ -174,13 +167,6 @@ namespace UnityEngine {
 			bool any = false;
 			for (var t = transform; t != null; t = t.parentT) any |= t.go.Deliver(methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			var gs = new List<GameObject>(); Collect(this, gs, false);
-			bool any = false;
-			foreach (var g in gs) any |= g.Deliver(methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 		bool Deliver(string method, object value) {
 			bool any = false;

@@ -30,7 +30,6 @@ namespace UnityEngine {
 
 		/// <summary>Destroyed at the end of the frame in which Time.time reaches now + t.</summary>
 		public static void Destroy(Object obj, float t = 0f) { if ((object)obj != null) pending.Add((obj, Time.time + t)); }
-		public static void DestroyImmediate(Object obj) { if ((object)obj != null) DestroyNow(obj); }
 
 		internal static void ProcessDestroys() {
 			for (int round = 0; round < 100; round++) {
@@ -49,16 +48,10 @@ namespace UnityEngine {
 		}
 
 		// ---- instantiate ----
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, true, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
+		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
 		internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 

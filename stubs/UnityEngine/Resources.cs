@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine {
 	public class TextAsset : Object {
@@ -10,7 +9,6 @@ namespace UnityEngine {
 		public TextAsset() { }
 		public TextAsset(string text) { _text = text ?? ""; }
 		public string text => _text;
-		public byte[] bytes => Encoding.UTF8.GetBytes(_text);
 		public override string ToString() => _text;
 	}
 

@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine.Transform, UnityEngine.Space): hierarchy and local/world position, rotation and scale of every GameObject.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum Space { World = 0, Self = 1 }
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		[NonSerialized] internal Transform parentT;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
 		Vector3 lp;
@@ -14,10 +13,8 @@ namespace UnityEngine {
 		Vector3 ls = Vector3.one;
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
-		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays) {

@@ -5,15 +5,14 @@ using System.Collections.Generic;
 namespace UnityEngine.SceneManagement {
 	public struct Scene {
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
 	}
 
 	public static class SceneManager {
 		static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
-		static Scene active = new Scene { name = "", buildIndex = -1 };
+		static Scene active = new Scene { name = "" };
 		static string pending;
 
-		/// <summary>Stand-in only: the builder that creates the named scene's objects (build index = registration order).</summary>
+		/// <summary>Stand-in only: the builder that creates the named scene's objects.</summary>
 		public static void Register(string sceneName, Action build) {
 			int i = scenes.FindIndex(s => s.name == sceneName);
 			if (i >= 0) scenes[i] = (sceneName, build); else scenes.Add((sceneName, build));
@@ -31,7 +30,7 @@ namespace UnityEngine.SceneManagement {
 			int i = scenes.FindIndex(s => s.name == sceneName);
 			foreach (var g in Registry.Objects.ToArray())
 				if (!g.destroyed && !g.dontDestroy && g.transform.parentT == null) g.DestroyTree();
-			active = new Scene { name = sceneName, buildIndex = i };
+			active = new Scene { name = sceneName };
 			scenes[i].build?.Invoke();
 		}
 
@@ -42,6 +41,6 @@ namespace UnityEngine.SceneManagement {
 			}
 		}
 
-		internal static void Reset() { active = new Scene { name = "", buildIndex = -1 }; pending = null; }
+		internal static void Reset() { active = new Scene { name = "" }; pending = null; }
 	}
 }

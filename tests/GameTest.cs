@@ -1,0 +1,67 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test is a fresh launch of the game: engine state reset, the game's statics as they were at launch,
+/// an empty save folder, the host's scene builders. Tests step frames and never sleep.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	static readonly List<(FieldInfo field, object value)> launchStatics = typeof(Player).Assembly.GetTypes()
+		.Where(t => !t.ContainsGenericParameters)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Select(f => (f, Copy(f.GetValue(null)))).ToList();
+
+	/// <summary>A copy of a static's value, so that lists filled during a test do not carry into the next.</summary>
+	static object Copy(object value)
+	{
+		if (value is Array array) return array.Clone();
+		if (!(value is IList list) || value.GetType().IsArray) return value;
+		var copy = (IList)Activator.CreateInstance(value.GetType());
+		foreach (object item in list) copy.Add(item);
+		return copy;
+	}
+
+	protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		foreach (var (field, value) in launchStatics) field.SetValue(null, Copy(value));
+		Directory.CreateDirectory(SaveDir);
+		Application.persistentDataPath = SaveDir;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		FreeWheelNativeController.Install();
+		Scenes.RegisterAll();
+	}
+
+	/// <summary>Loads a scene through the host's builder and steps a few frames.</summary>
+	protected static void Load(string scene, float seconds = 0.1f)
+	{
+		SceneManager.LoadScene(scene);
+		Engine.Run(seconds);
+	}
+
+	/// <summary>A click on the named on-screen button, as the host's `click`, then a few frames.</summary>
+	protected static void Click(string name, float seconds = 0.1f)
+	{
+		Assert.True(Program.Click(name), "no clickable button " + name);
+		Engine.Run(seconds);
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		try { Directory.Delete(SaveDir, true); } catch (IOException) { }
+	}
+}
