@@ -106,8 +106,10 @@ public static class Scenes
 		info.TimerText = Txt("TimerText", info.NotReadyParent);
 		info.DecrementUse = Clip("boost_decrement");
 		c.BoostInfo = info;
-		c.PurchaseButton = Animated(Btn("PurchaseButton", c.gameObject, c.PurchaseItem));
-		Txt("Price", c.PurchaseButton);
+		// The price text is on the button itself: checkCoinCount sets it while the button is hidden.
+		var buy = Txt("PurchaseButton", c.gameObject).gameObject.AddComponent<Button>();
+		buy.onClick.AddListener(c.PurchaseItem);
+		c.PurchaseButton = Animated(buy);
 		c.PurchaseButtonCoinImage = Go("CoinImage", c.PurchaseButton, ui: true);
 		c.EquipButton = Animated(Btn("EquipButton", c.gameObject, c.EquipItem));
 		c.ScrollSound = Clip("collection_scroll");
@@ -143,7 +145,7 @@ public static class Scenes
 		crane.AddComponent<Animator>();
 		var lines = Go("SpeedLines", cam, active: false);
 		lines.AddComponent<tk2dSprite>();
-		Go("Scaffolding", cam, tag: "Scaffolding").AddComponent<BScaffoldingTiler>();
+		Go("Scaffolding", tag: "Scaffolding").AddComponent<BScaffoldingTiler>();
 		Go("AmbientParticles", cam).AddComponent<BParticlesTiler>();
 		Go("UICamera", tag: "UICamera").AddComponent<Camera>();
 		var curve = Go("Static Behaviours").AddComponent<BInspectorAnimationCurve>();
@@ -151,6 +153,14 @@ public static class Scenes
 		curve.Curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		Go("FreeWheelController").AddComponent<FreeWheelController>();
 		Go("World").AddComponent<BWorldRenderer>();
+		var hazards = Go("Hazards");
+		hazards.AddComponent<BProjectileSpawner>();
+		var falling = hazards.AddComponent<BIncomingBlockSpawner>();
+		falling.ReticulePrefab = Resources.Load<GameObject>("Prefabs/Hazards/Reticule");
+		falling.ReticuleAppearSound = Clip("reticule_appear");
+		falling.ReticuleWarningSound = Clip("reticule_warning");
+		falling.LandingSound = Clip("incoming_land");
+		falling.LaunchSounds = Clips("incoming_launch", 2);
 
 		var gm = Manager(true);
 		gm.AddComponent<BUIInputCallbackManager>();
@@ -176,11 +186,12 @@ public static class Scenes
 
 		var hud = Canvas("HUDCanvas", "HUDCanvas");
 		var score = Txt("Score", hud);
+		score.text = "0";
 		score.gameObject.AddComponent<BUpdateScoreUI>().ScoreText = score;
 		var coins = Go("CoinHUD", hud, tag: "CoinHUD", ui: true);
 		coins.AddComponent<BUpdateCoinUI>().CoinText = Txt("CoinText", coins);
 		var keys = Go("KeyHUD", hud, ui: true);
-		keys.AddComponent<BUpdateKeyUI>().KeyText = Txt("KeyText", keys);
+		(keys.AddComponent<BUpdateKeyUI>().KeyText = Txt("KeyText", keys)).text = "0";
 		var pause = Btn("PauseButton", hud);
 		pause.tag = "PauseButton";
 		var pauseLauncher = Launcher(pause.gameObject, "PauseOverlayCanvas");
@@ -188,7 +199,8 @@ public static class Scenes
 		pause.onClick.AddListener(() => pauseCallback.OpenPauseMenu(pauseLauncher));
 		pause.gameObject.AddComponent<BPauseHelper>();
 		var debug = Btn("DebugButton", hud);
-		debug.onClick.AddListener(Launcher(debug.gameObject, "DebugOverlayCanvas").LaunchWidget);
+		var debugLauncher = Launcher(debug.gameObject, "DebugOverlayCanvas");
+		debug.onClick.AddListener(() => { pauseCallback.OpenPauseMenu(pauseLauncher); debugLauncher.LaunchWidget(); });
 		var sponsor = Go("Sponsor", hud, ui: true).AddComponent<BGameplaySponsorController>();
 		sponsor.SponsorContainer = Go("SponsorContainer", sponsor.gameObject, active: false, ui: true);
 		sponsor.SponsorImage = Go("SponsorImage", sponsor.SponsorContainer, ui: true).AddComponent<Image>();
@@ -219,6 +231,7 @@ public static class Scenes
 		Manager(true);
 		var canvas = Canvas("CreditsCanvas");
 		var scroll = canvas.AddComponent<BCreditTextScroll>();
+		scroll.ScrollSpeed = 40f;
 		canvas.AddComponent<BCreditsScene>();
 		var line = Prefab("CreditLine");
 		scroll.Header1Prefab = scroll.Header2Prefab = scroll.NormalTextPrefab = line;

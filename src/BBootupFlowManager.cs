@@ -151,6 +151,7 @@ public class BBootupFlowManager : MonoBehaviour
 		AdDisclaimer.SetActive(false);
 		bfState = BootupFlowState.UpfrontSponsorship;
         StartCoroutine(waitForBackupProgressToTitle());
+        BGameStateManager.CurrentGameState = GameState.Loading;
         FreeWheelController.instance.RequestLoadingAd();
         yield return null;
 	}

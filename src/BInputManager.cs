@@ -656,8 +656,7 @@ public class BInputManager : MonoBehaviour
                 // the elevator transform until then.
                 World.Instance.MoveBlockTo(Player.PlayerBlock, targetBlock.x, targetBlock.y + 1, false);
 
-                if (aboveTarget == null)
-                    Player.PlayerBlock.UpdateLocationAndTransform(targetBlock.x, targetBlock.y + 1);
+                Player.PlayerBlock.UpdateLocationAndTransform(targetBlock.x, targetBlock.y + 1, offset, aboveTarget != null);
 
                 HandleBeforePlayerMoved(Player.PlayerBlock);
 

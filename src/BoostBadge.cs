@@ -1,9 +1,10 @@
 /// <summary>
-/// Names are collection prefab names and are saved.
+/// Names are collection prefab names and are saved. The sponsored CoinBoost is in the middle, where
+/// the collection's sale jump (normalized position 0.6) lands.
 /// </summary>
 public enum BoostBadge
 {
-    CoinBoost,
     ElevatorBoost,
+    CoinBoost,
     Shield
 }

@@ -165,7 +165,8 @@ public class World
             EnvironmentManager.CurrentEnvironment = EnvironmentManager.ReturnEnvAfterSecret;
 
             yield return BCoroutine.Instance.StartCoroutine(PrefabCache.FillCache());
-            BCoroutine.Instance.StartCoroutine(ElevatorBlock.ElevatorMidPool.Fill(15, 5));
+            // Waited for: a game cleaned up right after this clears the cache the fill reads.
+            yield return BCoroutine.Instance.StartCoroutine(ElevatorBlock.ElevatorMidPool.Fill(15, 5));
 
             Camera.main.GetComponent<BBackgroundPicker>().DestroyCurrentBackground();
             Camera.main.GetComponent<BBackgroundPicker>().CreateBackgroundForEnvironment();

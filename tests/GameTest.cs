@@ -36,13 +36,19 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		Directory.CreateDirectory(SaveDir);
+		Relaunch();
+		Scenes.RegisterAll();
+	}
+
+	/// <summary>Quits and starts the game again on the same save folder (load a scene next).</summary>
+	protected void Relaunch()
+	{
 		Engine.Reset();
 		foreach (var (field, value) in launchStatics) field.SetValue(null, Copy(value));
-		Directory.CreateDirectory(SaveDir);
 		Application.persistentDataPath = SaveDir;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		FreeWheelNativeController.Install();
-		Scenes.RegisterAll();
 	}
 
 	/// <summary>Loads a scene through the host's builder and steps a few frames.</summary>

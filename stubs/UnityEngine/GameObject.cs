@@ -126,7 +126,8 @@ namespace UnityEngine {
 
 		List<Component> Find(Type type, bool self, bool includeInactive = true) {
 			var gs = new List<GameObject>();
-			if (self) gs.Add(this); else Collect(this, gs, includeInactive);
+			// The object itself is always searched; includeInactive decides only which children are.
+			if (self || !includeInactive && !ActiveChain) gs.Add(this); else Collect(this, gs, includeInactive);
 			var l = new List<Component>();
 			foreach (var g in gs) foreach (var c in g.components) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
 			return l;

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J13 hazards, shield, invulnerability, falling off screen; J14 death: revive offer after an ad, or results.</summary>
+public class HazardTests : GameTest
+{
+	readonly List<Type> hazardHits = new List<Type>();
+	int fallingHits;
+
+	public HazardTests()
+	{
+		BHazard.HandleHazardHitPlayer += hazard => hazardHits.Add(hazard.GetComponent<BHazard>().GetType());
+		BIncomingBlockSpawner.HandleIncomingBlockHitPlayer += () => fallingHits++;
+	}
+
+	static GameState State => BGameStateManager.CurrentGameState;
+	static int Rounds => BGameStateManager.RoundsSinceLastReviveOppurtunty;
+
+	static bool Until(Func<bool> done, float seconds)
+	{
+		for (int i = 0; i < seconds / Engine.FrameTime && !done(); i++) Engine.Step();
+		return done();
+	}
+
+	static bool Overlay(string name) => UnityEngine.Object.FindObjectsOfType<Canvas>().Any(c => c.name == name + "(Clone)");
+
+	static bool Results => State == GameState.GameOver && Overlay("ResultsOverlayCanvas");
+
+	/// <summary>Title (it loads the save), then a Gameplay round past the crane and countdown, tutorial done.</summary>
+	static PlayerBlock Round(bool title = true)
+	{
+		if (title) Load("Title", 1);
+		ChunkGenerator.GenerateTutorial = false;
+		Load("Gameplay");
+		Assert.True(Until(() => State == GameState.Gameplay, 10));
+		return Player.PlayerBlock;
+	}
+
+	/// <summary>From the results, the Replay button starts the next round.</summary>
+	static PlayerBlock Replay()
+	{
+		Engine.Run(2);
+		Click("Replay");
+		Assert.True(Until(() => State == GameState.Gameplay, 15));
+		return Player.PlayerBlock;
+	}
+
+	/// <summary>A hazard block put into the world in place of the block under the player, with its visual.</summary>
+	static T Under<T>(PlayerBlock p, Func<int, uint, T> make) where T : Block
+	{
+		T block = make(p.x, p.y - 1);
+		World.Instance.AddBlock(block);
+		block.CreateVisual().transform.parent = BWorldRenderer.Instance.BlockParent;
+		return block;
+	}
+
+	static void Spike(PlayerBlock p) => Under(p, (x, y) => new SpikeBlock(x, y));
+
+	static T Spawner<T>() where T : BHazardSpawner => UnityEngine.Object.FindObjectOfType<T>();
+
+	/// <summary>Stops a spawner and starts it again, as the portal does; its next drop or train comes 0.1 s later.</summary>
+	static void Restart(BHazardSpawner spawner)
+	{
+		spawner.StopHazardAndCleanUp();
+		Engine.Step(2);
+		spawner.RestartSpawning();
+	}
+
+	[Fact]
+	public void SpikesUnderThePlayerKillAndTheRoundEndsInResults()
+	{
+		var p = Round();
+		Spike(p);
+		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		Assert.Equal(typeof(BSpikesHazard), Assert.Single(hazardHits));
+		Assert.True(Until(() => Results, 6));
+		Assert.False(Overlay("ReviveOverlayCanvas"));
+		Assert.Equal(2, Rounds);
+	}
+
+	[Fact]
+	public void TurretsFallingBlocksAndSlimeTrainsKill()
+	{
+		var p = Round();
+		Under(p, (x, y) => new TurretBlock(x, y));
+		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		Assert.Equal(typeof(BTurretHazard), Assert.Single(hazardHits));
+		Assert.True(Until(() => Results, 6));
+
+		p = Replay();
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		Restart(Spawner<BIncomingBlockSpawner>());
+		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		Assert.Equal(1, fallingHits);
+		Assert.Same(p, World.Instance[p.x, p.y]);
+		Assert.True(Until(() => Results, 6));
+
+		p = Replay();
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		Restart(Spawner<BProjectileSpawner>());
+		Engine.Run(0.2f);
+		var train = Assert.Single(UnityEngine.Object.FindObjectsOfType<BProjectileTrainGenerator>());
+		Assert.Equal(Block.BlockSpaceToWorldSpace(0, p.y + 10).y, train.transform.position.y);
+		World.Instance.MoveBlockTo(p, p.x, p.y + 10);
+		Assert.True(Until(() => State == GameState.Purgatory, 8));
+		Assert.Equal(typeof(BProjectileHazard), hazardHits[1]);
+	}
+
+	[Fact]
+	public void ShieldAndInvulnerabilityTakeHitsWithoutDeath()
+	{
+		Load("Title", 1);
+		Player.UnlockBadge(BoostBadge.Shield);
+		Player.EquipBadgeIfUnlocked(BoostBadge.Shield);
+		Player.CurrentBoostBadge.ForceReady();
+		var p = Round(false);
+		Assert.True(p.ShieldActive);
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		Restart(Spawner<BIncomingBlockSpawner>());
+		float start = Time.time;
+		Engine.Run(0.2f);
+		Spike(p);
+		// The spike (2 to 3 s) breaks the shield and makes the player invulnerable for 3 s; the block dropped on
+		// the player lands at 3.8 s.
+		Assert.True(Until(() => p.IsInvulnerable, 3.5f));
+		Assert.False(p.ShieldActive);
+		Assert.True(Player.LostShieldThisRound);
+		Engine.Run(4.4f - (Time.time - start));
+		Assert.Equal(GameState.Gameplay, State);
+		Assert.True(p.IsInvulnerable);
+		Assert.Empty(hazardHits);
+		Assert.Equal(0, fallingHits);
+		Assert.Same(p, World.Instance[p.x, p.y]);
+		// Invulnerability wears off after 3 s; then the player can die again.
+		Assert.True(Until(() => !p.IsInvulnerable, 3));
+		Assert.True(Until(() => State == GameState.Purgatory, 10));
+	}
+
+	[Fact]
+	public void FallingOffScreenOrOfflineGoesStraightToResults()
+	{
+		Load("Title", 1);
+		BGameStateManager.RoundsSinceLastReviveOppurtunty = 1;
+		var p = Round(false);
+		uint row = p.y;
+		Assert.True(Until(() => State == GameState.Purgatory, 10));
+		Assert.Empty(hazardHits);
+		Assert.Equal(row, p.y);
+		Assert.Equal(0, Rounds);
+		Assert.True(Until(() => Results, 6));
+		Assert.False(Overlay("ReviveOverlayCanvas"));
+
+		// The counter allows an offer, but without internet a hazard death goes to the results too.
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Spike(Replay());
+		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		Assert.True(Until(() => Results, 6));
+		Assert.False(Overlay("ReviveOverlayCanvas"));
+	}
+
+	[Fact]
+	public void ReviveOfferComesOnceTheRoundsCounterRunsOutThenTheAdRevives()
+	{
+		var p = Round();
+		Assert.Equal(3, Rounds);
+		for (int left = 2; left > 0; left--)
+		{
+			Spike(p);
+			Assert.True(Until(() => Results, 10));
+			Assert.False(Overlay("ReviveOverlayCanvas"));
+			Assert.Equal(left, Rounds);
+			p = Replay();
+		}
+		Spike(p);
+		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		Assert.Equal(GameState.Purgatory, State);
+		Assert.Equal(0, Rounds);
+		Click("Revive");
+		Assert.True(Until(() => p.IsInvulnerable, 5));
+		Assert.Equal(GameState.Gameplay, State);
+		Assert.Contains("SHOW_ENDED", FreeWheelNativeController.Current.Sent);
+		Assert.True(Player.HasSeenFirstReviveOpp);
+		Assert.InRange(Rounds, 1, 2);
+		int rounds = Rounds;
+		// One offer a round: the next death goes to the results and leaves the counter alone.
+		Assert.True(Until(() => Results, 15));
+		Assert.Equal(rounds, Rounds);
+	}
+
+	[Fact]
+	public void AfterAFirstReviveANewBestGetsTheOfferNoThanksKeepsTheCounterAFailedAdStillRevives()
+	{
+		Load("Title", 1);
+		Player.HasSeenFirstReviveOpp = true;
+		Spike(Round(false));
+		// The counter (3, then 2) does not allow it, but the score (0) is not below the best (0).
+		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		Assert.Equal(2, Rounds);
+		Click("NoThanks");
+		Assert.True(Until(() => Results, 6));
+		Assert.Equal(2, Rounds);
+
+		Spike(Replay());
+		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		// The ad SDK's answers get lost and it reports the request failed: the revive still comes.
+		FreeWheelNativeController.Current.ObjectName = null;
+		Click("Revive", 0);
+		FreeWheelController.instance.OnFreeWheelMessage(FreeWheel.kRequestFailed);
+		Assert.True(Until(() => Player.PlayerBlock.IsInvulnerable, 2));
+		Assert.Equal(GameState.Gameplay, State);
+	}
+}
