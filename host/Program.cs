@@ -105,10 +105,11 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>Scene, game state, score, best, coins, keys, player cell, open overlays and the buttons on screen.</summary>
+	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, boost badge, open overlays and the buttons on screen.</summary>
 	public static string Show()
 	{
 		var p = Player.PlayerBlock;
+		var b = Player.CurrentBoostBadge;
 		var overlays = UnityEngine.Object.FindObjectsOfType<Canvas>()
 			.Where(c => c.transform.parent == null && c.name.EndsWith("(Clone)")).Select(c => c.name);
 		var buttons = UnityEngine.Object.FindObjectsOfType<Button>()
@@ -118,7 +119,8 @@ public static class Program
 			+ " | env " + EnvironmentManager.CurrentEnvironment
 			+ " | score " + ScoreManager.CurrentScore + " best " + ScoreManager.BestScore
 			+ " | coins " + Player.CoinCount + " keys " + Player.KeyCount
-			+ " | player " + (p == null ? "-" : p.x + "," + p.y)
+			+ " | player " + (p == null ? "-" : p.x + "," + p.y + (p.ShieldActive ? " shielded" : ""))
+			+ " | badge " + (b == null ? "-" : b.Type + " uses " + b.RemainingUses + (b.IsFullyCharged ? " charged" : " charging"))
 			+ "\noverlays: " + string.Join(", ", overlays)
 			+ "\nbuttons: " + string.Join(", ", buttons);
 	}

@@ -407,7 +407,7 @@ public class World
             // destroyed or taken out of AllBlocksSet. Column _x must already exist.
             Blocks[_x].Remove(_y);
             // Uses the block's old coordinates, so it must run before UpdateLocationAndTransform
-            // changes them. With _updateTransform false the caller must already have set x and y.
+            // changes them. With _updateTransform false the caller sets x and y afterwards.
             Blocks[_block.x].Remove(_block.y);
             Blocks[_x].Add(_y, _block);
             

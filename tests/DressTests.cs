@@ -12,12 +12,6 @@ public class DressTests : GameTest
 	static AudioClip EnvClip(string name) => Resources.Load<AudioClip>("Audio/" + EnvironmentManager.CurrentEnvironment + "/" + name);
 	static PlayerBlock P => Player.PlayerBlock;
 
-	static void RunUntil(Func<bool> done, float maxSeconds = 30f)
-	{
-		for (float t = 0; !done() && t < maxSeconds; t += Engine.FrameTime) Engine.Step();
-		Assert.True(done(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " " + BGameStateManager.CurrentGameState + " " + EnvironmentManager.CurrentEnvironment + " " + string.Join(",", Object.FindObjectsOfType<AudioSource>().Select(s => s.clip?.name + s.GetComponent<BAudioType>().Type)));
-	}
-
 	/// <summary>A save past the agreement and the tutorial, then Title through its intro.</summary>
 	static void Title()
 	{

@@ -58,6 +58,13 @@ public abstract class GameTest : IDisposable
 		Engine.Run(seconds);
 	}
 
+	/// <summary>Steps frames until <paramref name="done"/> holds; fails if it does not within <paramref name="maxSeconds"/>.</summary>
+	protected static void RunUntil(Func<bool> done, float maxSeconds = 30f)
+	{
+		for (float t = 0; !done() && t < maxSeconds; t += Engine.FrameTime) Engine.Step();
+		Assert.True(done(), "not reached in " + maxSeconds + " s");
+	}
+
 	/// <summary>A click on the named on-screen button, as the host's `click`, then a few frames.</summary>
 	protected static void Click(string name, float seconds = 0.1f)
 	{

@@ -9,13 +9,6 @@ public class GenerationTests : GameTest
 {
 	const uint BaseY = ChunkGenerator.OriginYOffset;
 
-	/// <summary>Steps frames until the condition holds, at most the given seconds.</summary>
-	static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (int i = 0; i < seconds / Engine.FrameTime && !done(); i++) Engine.Step();
-		Assert.True(done(), "not reached in " + seconds + " s");
-	}
-
 	static bool Walkable(Block b)
 	{
 		return b != null && (b.isBase<TraversableBlock>() || b is FloatingBlock);

@@ -180,8 +180,12 @@ public class HazardTests : GameTest
 		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
 		Assert.Equal(GameState.Purgatory, State);
 		Assert.Equal(0, Rounds);
-		Click("Revive");
+		Click("Revive", 0);
+		// While the ad plays the game is not drawn.
+		var look = p.PlayerGameObject.GetComponent<MeshRenderer>();
+		Assert.False(look.enabled);
 		Assert.True(Until(() => p.IsInvulnerable, 5));
+		Assert.True(look.enabled);
 		Assert.Equal(GameState.Gameplay, State);
 		Assert.Contains("SHOW_ENDED", FreeWheelNativeController.Current.Sent);
 		Assert.True(Player.HasSeenFirstReviveOpp);
@@ -193,7 +197,7 @@ public class HazardTests : GameTest
 	}
 
 	[Fact]
-	public void AfterAFirstReviveANewBestGetsTheOfferNoThanksKeepsTheCounterAFailedAdStillRevives()
+	public void AfterAFirstReviveABestScoreGetsTheOfferNoThanksOrAFailedAd()
 	{
 		Load("Title", 1);
 		Player.HasSeenFirstReviveOpp = true;

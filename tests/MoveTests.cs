@@ -68,10 +68,7 @@ public class MoveTests : GameTest
 	{
 		StartGame();
 		int x = P.x; uint y = P.y;
-		for (int i = 1; i <= 4; i++)
-		{
-			Put(new TraversableBlock(x + i, y + (uint)i - 1));
-		}
+		for (int i = 1; i <= 4; i++) Put(new TraversableBlock(x + i, y + (uint)i - 1));
 
 		// three quick taps: one runs, one waits, the third is dropped
 		Click("Right");
@@ -128,7 +125,7 @@ public class MoveTests : GameTest
 	}
 
 	[Fact]
-	public void ElevatorRidesUpAndTapsWaitTillItEnds()
+	public void ElevatorCarriesThePlayerUpAndTapsDuringTheRideAreDropped()
 	{
 		StartGame();
 		int x = P.x + 1; uint y = P.y;

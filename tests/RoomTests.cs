@@ -19,12 +19,6 @@ public class RoomTests : GameTest
 		RunUntil(() => BGameStateManager.CurrentGameState == GameState.Gameplay, 20);
 	}
 
-	static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (int f = 0; f < seconds * 60 && !done(); f++) Engine.Step();
-		Assert.True(done(), "not reached in " + seconds + " s");
-	}
-
 	static T Put<T>(T b) where T : Block { W.AddBlock(b); b.CreateVisual(); return b; }
 
 	/// <summary>A step up to the right with <paramref name="on"/> standing on it, taken with the host's Right button.</summary>

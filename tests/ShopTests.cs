@@ -24,12 +24,6 @@ public class ShopTests : GameTest
 		Load(scene, seconds);
 	}
 
-	static void RunUntil(Func<bool> done, float maxSeconds)
-	{
-		for (float t = 0; !done() && t < maxSeconds; t += Engine.FrameTime) Engine.Step();
-		Assert.True(done());
-	}
-
 	/// <summary>A round past the tutorial, climbed <paramref name="rows"/> rows, ends when the camera has crept above the player: results spawn.</summary>
 	static void EndRound(uint rows = 0)
 	{

@@ -16,12 +16,6 @@ public class SystemsTests : GameTest
 	static int Pauses => Object.FindObjectsOfType<BPauseCallback>().Length;
 	static GameState State => BGameStateManager.CurrentGameState;
 
-	static void RunUntil(Func<bool> done, float maxSeconds)
-	{
-		for (float t = 0; !done() && t < maxSeconds; t += 0.1f) Engine.Run(0.1f);
-		Assert.True(done());
-	}
-
 	/// <summary>A round after the tutorial: the Gameplay scene until the countdown ends.</summary>
 	static void StartRound()
 	{
