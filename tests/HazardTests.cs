@@ -19,12 +19,6 @@ public class HazardTests : GameTest
 	static GameState State => BGameStateManager.CurrentGameState;
 	static int Rounds => BGameStateManager.RoundsSinceLastReviveOppurtunty;
 
-	static bool Until(Func<bool> done, float seconds)
-	{
-		for (int i = 0; i < seconds / Engine.FrameTime && !done(); i++) Engine.Step();
-		return done();
-	}
-
 	static bool Overlay(string name) => UnityEngine.Object.FindObjectsOfType<Canvas>().Any(c => c.name == name + "(Clone)");
 
 	static bool Results => State == GameState.GameOver && Overlay("ResultsOverlayCanvas");
@@ -35,7 +29,7 @@ public class HazardTests : GameTest
 		if (title) Load("Title", 1);
 		ChunkGenerator.GenerateTutorial = false;
 		Load("Gameplay");
-		Assert.True(Until(() => State == GameState.Gameplay, 10));
+		RunUntil(() => State == GameState.Gameplay, 10);
 		return Player.PlayerBlock;
 	}
 
@@ -44,7 +38,7 @@ public class HazardTests : GameTest
 	{
 		Engine.Run(2);
 		Click("Replay");
-		Assert.True(Until(() => State == GameState.Gameplay, 15));
+		RunUntil(() => State == GameState.Gameplay, 15);
 		return Player.PlayerBlock;
 	}
 
@@ -74,9 +68,9 @@ public class HazardTests : GameTest
 	{
 		var p = Round();
 		Spike(p);
-		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		RunUntil(() => State == GameState.Purgatory, 5);
 		Assert.Equal(typeof(BSpikesHazard), Assert.Single(hazardHits));
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => Results, 6);
 		Assert.False(Overlay("ReviveOverlayCanvas"));
 		Assert.Equal(2, Rounds);
 	}
@@ -86,18 +80,18 @@ public class HazardTests : GameTest
 	{
 		var p = Round();
 		Under(p, (x, y) => new TurretBlock(x, y));
-		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		RunUntil(() => State == GameState.Purgatory, 5);
 		Assert.Equal(typeof(BTurretHazard), Assert.Single(hazardHits));
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => Results, 6);
 
 		p = Replay();
 		BDifficultyManager.Instance.IncreaseBaseDifficulty();
 		BDifficultyManager.Instance.IncreaseBaseDifficulty();
 		Restart(Spawner<BIncomingBlockSpawner>());
-		Assert.True(Until(() => State == GameState.Purgatory, 5));
+		RunUntil(() => State == GameState.Purgatory, 5);
 		Assert.Equal(1, fallingHits);
 		Assert.Same(p, World.Instance[p.x, p.y]);
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => Results, 6);
 
 		p = Replay();
 		BDifficultyManager.Instance.IncreaseBaseDifficulty();
@@ -106,7 +100,7 @@ public class HazardTests : GameTest
 		var train = Assert.Single(UnityEngine.Object.FindObjectsOfType<BProjectileTrainGenerator>());
 		Assert.Equal(Block.BlockSpaceToWorldSpace(0, p.y + 10).y, train.transform.position.y);
 		World.Instance.MoveBlockTo(p, p.x, p.y + 10);
-		Assert.True(Until(() => State == GameState.Purgatory, 8));
+		RunUntil(() => State == GameState.Purgatory, 8);
 		Assert.Equal(typeof(BProjectileHazard), hazardHits[1]);
 	}
 
@@ -127,7 +121,7 @@ public class HazardTests : GameTest
 		Spike(p);
 		// The spike (2 to 3 s) breaks the shield and makes the player invulnerable for 3 s; the block dropped on
 		// the player lands at 3.8 s.
-		Assert.True(Until(() => p.IsInvulnerable, 3.5f));
+		RunUntil(() => p.IsInvulnerable, 3.5f);
 		Assert.False(p.ShieldActive);
 		Assert.True(Player.LostShieldThisRound);
 		Engine.Run(4.4f - (Time.time - start));
@@ -137,8 +131,8 @@ public class HazardTests : GameTest
 		Assert.Equal(0, fallingHits);
 		Assert.Same(p, World.Instance[p.x, p.y]);
 		// Invulnerability wears off after 3 s; then the player can die again.
-		Assert.True(Until(() => !p.IsInvulnerable, 3));
-		Assert.True(Until(() => State == GameState.Purgatory, 10));
+		RunUntil(() => !p.IsInvulnerable, 3);
+		RunUntil(() => State == GameState.Purgatory, 10);
 	}
 
 	[Fact]
@@ -148,18 +142,18 @@ public class HazardTests : GameTest
 		BGameStateManager.RoundsSinceLastReviveOppurtunty = 1;
 		var p = Round(false);
 		uint row = p.y;
-		Assert.True(Until(() => State == GameState.Purgatory, 10));
+		RunUntil(() => State == GameState.Purgatory, 10);
 		Assert.Empty(hazardHits);
 		Assert.Equal(row, p.y);
 		Assert.Equal(0, Rounds);
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => Results, 6);
 		Assert.False(Overlay("ReviveOverlayCanvas"));
 
 		// The counter allows an offer, but without internet a hazard death goes to the results too.
 		Application.internetReachability = NetworkReachability.NotReachable;
 		Spike(Replay());
-		Assert.True(Until(() => State == GameState.Purgatory, 5));
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => State == GameState.Purgatory, 5);
+		RunUntil(() => Results, 6);
 		Assert.False(Overlay("ReviveOverlayCanvas"));
 	}
 
@@ -171,20 +165,20 @@ public class HazardTests : GameTest
 		for (int left = 2; left > 0; left--)
 		{
 			Spike(p);
-			Assert.True(Until(() => Results, 10));
+			RunUntil(() => Results, 10);
 			Assert.False(Overlay("ReviveOverlayCanvas"));
 			Assert.Equal(left, Rounds);
 			p = Replay();
 		}
 		Spike(p);
-		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		RunUntil(() => Overlay("ReviveOverlayCanvas"), 6);
 		Assert.Equal(GameState.Purgatory, State);
 		Assert.Equal(0, Rounds);
 		Click("Revive", 0);
 		// While the ad plays the game is not drawn.
 		var look = p.PlayerGameObject.GetComponent<MeshRenderer>();
 		Assert.False(look.enabled);
-		Assert.True(Until(() => p.IsInvulnerable, 5));
+		RunUntil(() => p.IsInvulnerable, 5);
 		Assert.True(look.enabled);
 		Assert.Equal(GameState.Gameplay, State);
 		Assert.Contains("SHOW_ENDED", FreeWheelNativeController.Current.Sent);
@@ -192,7 +186,7 @@ public class HazardTests : GameTest
 		Assert.InRange(Rounds, 1, 2);
 		int rounds = Rounds;
 		// One offer a round: the next death goes to the results and leaves the counter alone.
-		Assert.True(Until(() => Results, 15));
+		RunUntil(() => Results, 15);
 		Assert.Equal(rounds, Rounds);
 	}
 
@@ -203,19 +197,19 @@ public class HazardTests : GameTest
 		Player.HasSeenFirstReviveOpp = true;
 		Spike(Round(false));
 		// The counter (3, then 2) does not allow it, but the score (0) is not below the best (0).
-		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		RunUntil(() => Overlay("ReviveOverlayCanvas"), 6);
 		Assert.Equal(2, Rounds);
 		Click("NoThanks");
-		Assert.True(Until(() => Results, 6));
+		RunUntil(() => Results, 6);
 		Assert.Equal(2, Rounds);
 
 		Spike(Replay());
-		Assert.True(Until(() => Overlay("ReviveOverlayCanvas"), 6));
+		RunUntil(() => Overlay("ReviveOverlayCanvas"), 6);
 		// The ad SDK's answers get lost and it reports the request failed: the revive still comes.
 		FreeWheelNativeController.Current.ObjectName = null;
 		Click("Revive", 0);
 		FreeWheelController.instance.OnFreeWheelMessage(FreeWheel.kRequestFailed);
-		Assert.True(Until(() => Player.PlayerBlock.IsInvulnerable, 2));
+		RunUntil(() => Player.PlayerBlock.IsInvulnerable, 2);
 		Assert.Equal(GameState.Gameplay, State);
 	}
 }
