@@ -264,6 +264,9 @@ public class SystemsTests : GameTest
 		Click("AddCoins");
 		Click("AddCoins");
 		Assert.Equal(20000u, Player.CoinCount);
+		Color background = Camera.main.backgroundColor;
+		Click("RandomizeColor");
+		Assert.NotEqual(background, Camera.main.backgroundColor);
 		debug.AlwaysPlayAdToggle.isOn = true;
 		debug.InvulnerableToggle.isOn = true;
 		Assert.True(BDebugCallback.SkipAds && BDebugCallback.Invulnerable);
