@@ -65,6 +65,14 @@ public abstract class GameTest : IDisposable
 		Assert.True(done(), "not reached in " + maxSeconds + " s");
 	}
 
+	/// <summary>A round after the tutorial: the Gameplay scene until the crane and countdown are over.</summary>
+	protected static void StartRound()
+	{
+		ChunkGenerator.GenerateTutorial = false;
+		Load("Gameplay");
+		RunUntil(() => BGameStateManager.CurrentGameState == GameState.Gameplay, 20);
+	}
+
 	/// <summary>A click on the named on-screen button, as the host's `click`, then a few frames.</summary>
 	protected static void Click(string name, float seconds = 0.1f)
 	{

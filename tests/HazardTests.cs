@@ -27,9 +27,7 @@ public class HazardTests : GameTest
 	static PlayerBlock Round(bool title = true)
 	{
 		if (title) Load("Title", 1);
-		ChunkGenerator.GenerateTutorial = false;
-		Load("Gameplay");
-		RunUntil(() => State == GameState.Gameplay, 10);
+		StartRound();
 		return Player.PlayerBlock;
 	}
 

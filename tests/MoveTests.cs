@@ -19,10 +19,7 @@ public class MoveTests : GameTest
 	/// </summary>
 	static void StartGame()
 	{
-		ChunkGenerator.GenerateTutorial = false;
-		Load("Gameplay");
-		for (int f = 0; f < 600 && BGameStateManager.CurrentGameState != GameState.Gameplay; f++) Engine.Step();
-		Assert.Equal(GameState.Gameplay, BGameStateManager.CurrentGameState);
+		StartRound();
 		for (int x = P.x - 4; x <= P.x + 6; x++)
 			for (uint y = P.y; y <= P.y + 26; y++)
 				if (W[x, y] != P) W.RemoveBlock(W[x, y]);

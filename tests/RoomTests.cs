@@ -12,13 +12,6 @@ public class RoomTests : GameTest
 	static PlayerBlock P => Player.PlayerBlock;
 	static string Hud(string name) => GameObject.Find(name).GetComponent<Text>().text;
 
-	static void StartGame()
-	{
-		ChunkGenerator.GenerateTutorial = false;
-		Load("Gameplay");
-		RunUntil(() => BGameStateManager.CurrentGameState == GameState.Gameplay, 20);
-	}
-
 	static T Put<T>(T b) where T : Block { W.AddBlock(b); b.CreateVisual(); return b; }
 
 	/// <summary>A step up to the right with <paramref name="on"/> standing on it, taken with the host's Right button.</summary>
@@ -42,7 +35,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void KeysAndCoinsAreCollectedOnTouchAndCountedOnTheHud()
 	{
-		StartGame();
+		StartRound();
 		Assert.Equal(new[] { "0", "0", "0" }, new[] { Hud("Score"), Hud("CoinText"), Hud("KeyText") });
 
 		var key = HopRightOnto((x, y) => new KeyBlock(x, y));
@@ -63,7 +56,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void ADoorWithAKeyLeadsToTheSecretRoomAndADoorThereLeadsBackForFree()
 	{
-		StartGame();
+		StartRound();
 		var env = EnvironmentManager.CurrentEnvironment;
 		var mainWorld = W;
 		EnterSecretRoom();
@@ -89,7 +82,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void ADoorWithoutAKeyStaysShut()
 	{
-		StartGame();
+		StartRound();
 		var door = HopRightOnto((x, y) => new DoorBlock(x, y, true), 2);
 		Assert.False(door.HasBeenEntered);
 		Assert.False(World.InSpecial);
@@ -100,7 +93,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void RestartingInsideTheSecretRoomCleansUpWithoutError()
 	{
-		StartGame();
+		StartRound();
 		EnterSecretRoom();
 		Click("PauseButton");
 		var log = new StringWriter();
@@ -139,7 +132,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void APortalSpinsToANewEnvironmentAndRebuildsTheWorldHigherUp()
 	{
-		StartGame();
+		StartRound();
 		var env = EnvironmentManager.CurrentEnvironment;
 		var tier = BDifficultyManager.Instance.CurrentDifficulty;
 		uint highest = ScoreManager.HighestRow + 1;
@@ -164,7 +157,7 @@ public class RoomTests : GameTest
 	[Fact]
 	public void APortalAtTheTopTierStaysThereAndTheFourthEnvironmentCompletesTheStreak()
 	{
-		StartGame();
+		StartRound();
 		for (int i = 0; i < 3; i++) BDifficultyManager.Instance.IncreaseBaseDifficulty();
 		var top = BDifficultyManager.Instance.CurrentDifficulty;
 		BGameCenterManager.GrassSeen = BGameCenterManager.IceSeen = BGameCenterManager.LavaSeen = BGameCenterManager.SpaceSeen = true;

@@ -16,14 +16,6 @@ public class SystemsTests : GameTest
 	static int Pauses => Object.FindObjectsOfType<BPauseCallback>().Length;
 	static GameState State => BGameStateManager.CurrentGameState;
 
-	/// <summary>A round after the tutorial: the Gameplay scene until the countdown ends.</summary>
-	static void StartRound()
-	{
-		ChunkGenerator.GenerateTutorial = false;
-		Load("Gameplay");
-		RunUntil(() => State == GameState.Gameplay, 15f);
-	}
-
 	/// <summary>The next round, as the pause menu's Restart starts it.</summary>
 	static void NextRound()
 	{
