@@ -656,7 +656,7 @@ public class BInputManager : MonoBehaviour
                 // the elevator transform until then.
                 World.Instance.MoveBlockTo(Player.PlayerBlock, targetBlock.x, targetBlock.y + 1, false);
 
-                Player.PlayerBlock.UpdateLocationAndTransform(targetBlock.x, targetBlock.y + 1, offset, aboveTarget != null);
+                Player.PlayerBlock.UpdateLocationAndTransform(targetBlock.x, targetBlock.y + 1, offset, true);
 
                 HandleBeforePlayerMoved(Player.PlayerBlock);
 

@@ -128,16 +128,22 @@ public class MoveTests : GameTest
 		int x = P.x + 1; uint y = P.y;
 		Put(new ElevatorBlock(x, y));
 		Put(new TraversableBlock(x, y + 8));
+		Put(new TraversableBlock(x + 1, y + 9));
+		Put(new TraversableBlock(x + 2, y + 10));
 
 		Click("Right", 0.7f);
 		Assert.True(Player.InElevator);
 		Click("Left");
-		Engine.Run(3f);
+		RunUntil(() => !Player.InElevator, 3f);
 
-		Assert.False(Player.InElevator);
 		Assert.Equal((x, y + 9), (P.x, P.y));
 		Assert.Same(P, W[x, y + 9]);
 		Assert.Equal(9u, ScoreManager.CurrentScore);
+		// a tap at once after the ride moves the player, and the next tap moves again
+		Click("Right", 1f);
+		Click("Right", 1f);
+		Assert.Equal((x + 2, y + 11), (P.x, P.y));
+		Assert.Equal(P.TransformHandle.position, PlayerBlock.PlayerToWorldSpace(x + 2, y + 11));
 	}
 
 	[Fact]
