@@ -14,7 +14,7 @@ public static class Program
 	/// <summary>Frames stepped after each command that acts, so the game reacts.</summary>
 	public static int FramesBetweenCommands = 3;
 
-	public const string Usage = "commands: click NAME | left | right | key KEY | pause | resume | wait SECONDS | show | quit";
+	public const string Usage = "commands: click NAME | left | right | drag ITEMS | key KEY | pause | resume | wait SECONDS | show | quit";
 
 	/// <summary>Arguments: --save DIR; --offline (no network reachable); --sponsor (a sponsor campaign runs).</summary>
 	public static void Main(string[] args)
@@ -60,6 +60,7 @@ public static class Program
 				case "click": Act(() => Click(arg)); break;
 				case "left": Act(() => Click("Left")); break;
 				case "right": Act(() => Click("Right")); break;
+				case "drag": Act(() => Drag(int.Parse(arg))); break;
 				case "key": Act(() => Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true))); break;
 				case "pause": Act(() => Engine.SetPaused(true)); break;
 				case "resume": Act(() => Engine.SetPaused(false)); break;
@@ -105,7 +106,23 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, boost badge, open overlays and the buttons on screen.</summary>
+	/// <summary>A finger drag across the scroll rect on screen by <paramref name="items"/> items (negative: back), then the release.</summary>
+	public static void Drag(int items)
+	{
+		var rect = UnityEngine.Object.FindObjectOfType<ScrollRect>();
+		if (rect == null)
+		{
+			Console.WriteLine("nothing to drag on screen");
+			return;
+		}
+		var handler = rect.GetComponent<BDragEventHandler>();
+		handler.OnDrag(new UnityEngine.EventSystems.PointerEventData(null));
+		rect.horizontalNormalizedPosition += items * 0.8f / (rect.content.childCount - 1);
+		Engine.Step();
+		handler.OnEndDrag(new UnityEngine.EventSystems.PointerEventData(null));
+	}
+
+	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, trail, boost badge, open overlays and the buttons on screen.</summary>
 	public static string Show()
 	{
 		var p = Player.PlayerBlock;
@@ -120,6 +137,7 @@ public static class Program
 			+ " | score " + ScoreManager.CurrentScore + " best " + ScoreManager.BestScore
 			+ " | coins " + Player.CoinCount + " keys " + Player.KeyCount
 			+ " | player " + (p == null ? "-" : p.x + "," + p.y + (p.ShieldActive ? " shielded" : ""))
+			+ " | trail " + Player.CurrentTrail
 			+ " | badge " + (b == null ? "-" : b.Type + " uses " + b.RemainingUses + (b.IsFullyCharged ? " charged" : " charging"))
 			+ "\noverlays: " + string.Join(", ", overlays)
 			+ "\nbuttons: " + string.Join(", ", buttons);

@@ -598,12 +598,6 @@ public class BCollectionsCallback : BUICallback {
 				itemInfo.Unlocked = false;
 			}
 
-			// Classic is always marked unlocked, but it is not faded in unless the player's
-			// unlocked trails contain it.
-			if (trailType == Trail.Classic) {
-				itemInfo.Unlocked = true;
-			}
-
 			itemInfo.Equipped = Player.CurrentTrail == trailType;
 
 			posX = posX + 300;

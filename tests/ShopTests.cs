@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -56,15 +55,10 @@ public class ShopTests : GameTest
 		foreach (BoostBadge b in Enum.GetValues(typeof(BoostBadge))) Player.UnlockBadge(b);
 	}
 
-	/// <summary>A finger drag across the collection as the EventSystem reports it: the scroll rect moves, then the snap.</summary>
+	/// <summary>A finger drag across the collection, as the host's `drag`, then the snap.</summary>
 	static void Drag(int items)
 	{
-		var rect = Object.FindObjectOfType<ScrollRect>();
-		var handler = rect.GetComponent<BDragEventHandler>();
-		handler.OnDrag(new PointerEventData(null));
-		rect.horizontalNormalizedPosition += items * 0.8f / (rect.content.childCount - 1);
-		Engine.Step();
-		handler.OnEndDrag(new PointerEventData(null));
+		Program.Drag(items);
 		Engine.Run(0.5f);
 	}
 
@@ -242,17 +236,29 @@ public class ShopTests : GameTest
 	[Fact]
 	public void BuyVersusEquip_OwnedEquipsFree_SponsorSaleJumpsToFreeBadge_PlayStarts()
 	{
-		Player.UnlockTrail(Trail.Classic);
-		Player.CoinCount = 100;
+		Player.CoinCount = 250;
 		LoadSaved("Collection", 3f);
 		Click("SwitchToTrails", 0.5f);
 		Assert.Equal("No Trail", Text("Name"));
 		Drag(1);
+		// a trail not owned is bought, which equips it
 		Assert.Equal("Classic", Text("Name"));
-		Assert.False(Shown("PurchaseButton"));
-		Click("EquipButton", 0.5f);
+		Assert.False(Shown("EquipButton"));
+		Assert.Equal("150", Text("PurchaseButton"));
+		Click("PurchaseButton", 0.5f);
 		Assert.Equal(Trail.Classic, Player.CurrentTrail);
 		Assert.Equal(100u, Player.CoinCount);
+		// one owned is equipped for nothing
+		Drag(-1);
+		Assert.False(Shown("PurchaseButton"));
+		Click("EquipButton", 0.5f);
+		Assert.Equal(Trail.None, Player.CurrentTrail);
+		Drag(1);
+		Click("EquipButton", 0.5f);
+		Assert.Equal(100u, Player.CoinCount);
+		Relaunch();
+		SaveLoadManager.Load();
+		Assert.Equal(Trail.Classic, Player.CurrentTrail);
 		// a sponsor campaign: its sale jump lands on the sponsored badge, which is free; the others keep their price
 		SponsorCampaigns.Active = true;
 		BCollectionsCallback.SkipToSaleBoostBadge = true;
