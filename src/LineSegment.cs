@@ -75,14 +75,12 @@ public class LineSegment
             return false;
         }
 
-        // Integer division truncates t and u, so any crossing strictly inside the segments gives
-        // 0, and the returned point is then p itself.
-        int t = (q - p).Cross(s) / r_cross_s;
-        int u = (q - p).Cross(r) / r_cross_s;
+        float t = (q - p).Cross(s) / (float)r_cross_s;
+        float u = (q - p).Cross(r) / (float)r_cross_s;
 
         if (r_cross_s != 0 && 0 <= t && t <= 1 && 0 <= u && u <= 1)
         {
-            _point = p + t * r;
+            _point = new IntVector(UnityEngine.Mathf.RoundToInt(p.x + t * r.x), UnityEngine.Mathf.RoundToInt(p.y + t * r.y));
             return true;
         }
         return false;

@@ -204,6 +204,10 @@ public class GenerationTests : GameTest
 		Assert.True(new LineSegment(0, 0, 2, 2).Intersects(new LineSegment(2, 0, 2, 4), out at));
 		Assert.Equal(new IntVector(2, 2), at);
 		Assert.True(new LineSegment(0, 0, 4, 4).Intersects(new LineSegment(0, 4, 4, 0), out at));
+		Assert.Equal(new IntVector(2, 2), at);
+		Assert.False(new LineSegment(0, 0, 10, 0).Intersects(new LineSegment(-5, -5, -5, 5), out at));
+		Assert.False(new LineSegment(0, 0, 10, 0).Intersects(new LineSegment(15, -5, 15, 5), out at));
+		Assert.False(new LineSegment(0, 0, 6, 0).Intersects(new LineSegment(3, 1, 3, 5), out at));
 		Assert.False(new LineSegment(0, 0, 2, 0).Intersects(new LineSegment(10, -1, 10, 1), out at));
 		Assert.False(new LineSegment(0, 0, 4, 0).Intersects(new LineSegment(0, 1, 4, 1), out at));
 		Assert.True(new LineSegment(0, 0, 4, 0).Intersects(new LineSegment(2, 0, 6, 0), out at));
