@@ -14,7 +14,7 @@ public static class Program
 	/// <summary>Frames stepped after each command that acts, so the game reacts.</summary>
 	public static int FramesBetweenCommands = 3;
 
-	public const string Usage = "commands: click NAME | left | right | drag ITEMS | key KEY | pause | resume | wait SECONDS | show | quit";
+	public const string Usage = "commands: click NAME | left | right | drag ITEMS | choose DROPDOWN OPTION | key KEY | pause | resume | wait SECONDS | show | quit";
 
 	/// <summary>Arguments: --save DIR; --offline (no network reachable); --sponsor (a sponsor campaign runs).</summary>
 	public static void Main(string[] args)
@@ -61,6 +61,7 @@ public static class Program
 				case "left": Act(() => Click("Left")); break;
 				case "right": Act(() => Click("Right")); break;
 				case "drag": Act(() => Drag(int.Parse(arg))); break;
+				case "choose": Act(() => Choose(arg)); break;
 				case "key": Act(() => Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true))); break;
 				case "pause": Act(() => Engine.SetPaused(true)); break;
 				case "resume": Act(() => Engine.SetPaused(false)); break;
@@ -120,6 +121,18 @@ public static class Program
 		rect.horizontalNormalizedPosition += items * 0.8f / (rect.content.childCount - 1);
 		Engine.Step();
 		handler.OnEndDrag(new UnityEngine.EventSystems.PointerEventData(null));
+	}
+
+	/// <summary>Picks the option named in <paramref name="arg"/> ("DROPDOWN OPTION") in the dropdown on screen.</summary>
+	public static void Choose(string arg)
+	{
+		string[] words = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		var dropdown = UnityEngine.Object.FindObjectsOfType<Dropdown>().LastOrDefault(d => d.gameObject.name == words[0]);
+		int option = dropdown == null || words.Length < 2 ? -1 : dropdown.options.FindIndex(o => o.text == words[1]);
+		if (option < 0)
+			Console.WriteLine("no such dropdown or option: " + arg);
+		else
+			dropdown.value = option;
 	}
 
 	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, trail, boost badge, open overlays and the buttons on screen.</summary>

@@ -150,6 +150,12 @@ public class BGameStateManager : MonoBehaviour {
     public static void DebugRestart()
     {
         CurrentGameState = GameState.Title;
+        instance.StartCoroutine(cleanUpAndFadeToGame());
+    }
+
+    private static System.Collections.IEnumerator cleanUpAndFadeToGame()
+    {
+        yield return instance.StartCoroutine(CleanUpGameplayWorld());
         BSceneManager.FadeToGame();
     }
 

@@ -283,11 +283,16 @@ public class SystemsTests : GameTest
 		Assert.Equal(new[] { Skin.Gumball }, Player.UnlockedSkins);
 		Assert.Equal(Skin.Gumball, Player.CurrentSkin);
 		var env = Object.FindObjectOfType<BDebugCallback>().EnvironmentDropdown;
+		Assert.Equal(Enum.GetNames(typeof(GameEnvironment)).Take(4), env.options.Select(o => o.text));
 		var other = EnvironmentManager.CurrentEnvironment == GameEnvironment.Ice ? GameEnvironment.Lava : GameEnvironment.Ice;
+		ScoreManager.OnRowChange(3);
 		env.value = (int)other;
 		RunUntil(() => State == GameState.Loading, 5f);
 		RunUntil(() => State == GameState.Gameplay, 15f);
 		Assert.Equal(other, EnvironmentManager.CurrentEnvironment);
+		// a fresh round: the old world and score are gone
+		Assert.Equal(0u, ScoreManager.CurrentScore);
+		Assert.Single(World.Instance.AllBlocksSet.OfType<PlayerBlock>());
 		Assert.Empty(Object.FindObjectsOfType<BDebugCallback>());
 		Assert.Equal(0, Pauses);
 		Assert.Equal(1f, Time.timeScale);
