@@ -103,8 +103,24 @@ public static class Program
 			Console.WriteLine(name + " is not clickable now");
 			return false;
 		}
+		if (Covered(button))
+		{
+			Console.WriteLine(name + " is covered");
+			return false;
+		}
 		button.onClick.Invoke();
 		return true;
+	}
+
+	/// <summary>
+	/// True when a tap would not reach the button: the event system gives a tap to the top-most graphic, so an
+	/// open overlay that covers the screen hides every button but its own and those drawn above it.
+	/// </summary>
+	static bool Covered(Button button)
+	{
+		var top = UnityEngine.Object.FindObjectsOfType<Canvas>()
+			.LastOrDefault(c => c.transform.parent == null && c.name.EndsWith("OverlayCanvas(Clone)"));
+		return top != null && button.transform.root != top.transform && !button.GetComponentInParent<Canvas>().overrideSorting;
 	}
 
 	/// <summary>A finger drag across the scroll rect on screen by <paramref name="items"/> items (negative: back), then the release.</summary>
@@ -135,7 +151,7 @@ public static class Program
 			dropdown.value = option;
 	}
 
-	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, trail, boost badge, open overlays and the buttons on screen.</summary>
+	/// <summary>Scene, game state, score, best, coins, keys, player cell and shield, trail, boost badge, open overlays and the buttons a tap reaches.</summary>
 	public static string Show()
 	{
 		var p = Player.PlayerBlock;
@@ -143,7 +159,7 @@ public static class Program
 		var overlays = UnityEngine.Object.FindObjectsOfType<Canvas>()
 			.Where(c => c.transform.parent == null && c.name.EndsWith("(Clone)")).Select(c => c.name);
 		var buttons = UnityEngine.Object.FindObjectsOfType<Button>()
-			.Where(b => b.enabled && b.IsInteractable()).Select(b => b.name).Distinct();
+			.Where(b => b.enabled && b.IsInteractable() && !Covered(b)).Select(b => b.name).Distinct();
 		return "scene " + SceneManager.GetActiveScene().name
 			+ " | state " + BGameStateManager.CurrentGameState
 			+ " | env " + EnvironmentManager.CurrentEnvironment

@@ -65,6 +65,10 @@ public static class Scenes
 		ui.AddComponent<BWidgetLauncher>();
 		var title = ui.AddComponent<BTitleCallback>();
 		title.BlackBG = Go("BlackBG", canvas, active: false, ui: true);
+		// the dimmer behind the web view is drawn above every overlay
+		var dimmer = title.BlackBG.AddComponent<Canvas>();
+		dimmer.overrideSorting = true;
+		dimmer.sortingOrder = 10;
 		Btn("DismissWebView", title.BlackBG, title.DismissWebView);
 		title.LogoParent = Go("LogoParent", canvas, active: false, ui: true);
 		title.SpotLightAsset = Go("SpotLight", canvas, ui: true);
@@ -146,13 +150,11 @@ public static class Scenes
 		var lines = Go("SpeedLines", cam, active: false);
 		lines.AddComponent<tk2dSprite>();
 		Go("Scaffolding", tag: "Scaffolding").AddComponent<BScaffoldingTiler>();
-		Go("AmbientParticles", cam).AddComponent<BParticlesTiler>();
 		Go("UICamera", tag: "UICamera").AddComponent<Camera>();
 		var curve = Go("Static Behaviours").AddComponent<BInspectorAnimationCurve>();
 		curve.Context = "Elevator";
 		curve.Curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		Go("FreeWheelController").AddComponent<FreeWheelController>();
-		Go("World").AddComponent<BWorldRenderer>();
 		var hazards = Go("Hazards");
 		hazards.AddComponent<BProjectileSpawner>();
 		var falling = hazards.AddComponent<BIncomingBlockSpawner>();
@@ -183,6 +185,9 @@ public static class Scenes
 		var loading = gm.AddComponent<BGameplayLoading>();
 		loading.CraneObject = crane;
 		loading.CountdownPrefab = Prefab("CountdownCanvas");
+		// after the loading script, whose Start picks the environment that these read in theirs
+		Go("AmbientParticles", cam).AddComponent<BParticlesTiler>();
+		Go("World").AddComponent<BWorldRenderer>();
 
 		var hud = Canvas("HUDCanvas", "HUDCanvas");
 		var score = Txt("Score", hud);

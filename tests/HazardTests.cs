@@ -62,7 +62,7 @@ public class HazardTests : GameTest
 	}
 
 	[Fact]
-	public void SpikesUnderThePlayerKillAndTheRoundEndsInResults()
+	public void SpikesUnderThePlayerKillAndTheRoundEndsInResultsThenReplayBuildsTheNextEnvironment()
 	{
 		var p = Round();
 		Spike(p);
@@ -71,6 +71,15 @@ public class HazardTests : GameTest
 		RunUntil(() => Results, 6);
 		Assert.False(Overlay("ReviveOverlayCanvas"));
 		Assert.Equal(2, Rounds);
+
+		var next = EnvironmentManager.CurrentEnvironment == GameEnvironment.Ice ? GameEnvironment.Lava : GameEnvironment.Ice;
+		EnvironmentManager.ForceNextEnvironment = next;
+		Replay();
+		Assert.Equal(next, EnvironmentManager.CurrentEnvironment);
+		Assert.Same(Resources.Load<GameObject>("Prefabs/Environments/" + next + "/Crate_01"), PrefabCache.CurrentCache.Crate1);
+		var particles = typeof(BParticlesTiler).GetField("particlesPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Assert.Same(Resources.Load<GameObject>("Prefabs/Effects/Environments/" + next + "/AmbientParticles"),
+			particles.GetValue(UnityEngine.Object.FindObjectOfType<BParticlesTiler>()));
 	}
 
 	[Fact]

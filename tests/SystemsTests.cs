@@ -51,11 +51,10 @@ public class SystemsTests : GameTest
 	public void PauseButtonBackKeyAndAppPauseOpenOnePauseMenu()
 	{
 		StartRound();
-		Engine.SetPaused(true);
-		Engine.Run(1f);
-		Engine.SetPaused(false);
 		Click("PauseButton", 0.5f);
 		Assert.Equal(1, Pauses);
+		// the open pause menu covers the HUD and the tap zones
+		Assert.All(new[] { "PauseButton", "DebugButton", "Left", "Right" }, name => Assert.False(Program.Click(name)));
 		Input.PressKey(KeyCode.Escape);
 		Engine.Run(1f);
 		Assert.Equal(0, Pauses);
@@ -64,9 +63,16 @@ public class SystemsTests : GameTest
 		Engine.Run(1f);
 		Engine.SetPaused(true);
 		Engine.SetPaused(false);
-		Click("PauseButton", 0.5f);
+		Engine.Run(0.5f);
 		Assert.Equal(1, Pauses);
 		Assert.Equal(0f, Time.timeScale);
+		Click("Resume", 1f);
+		Assert.Equal(0, Pauses);
+		Engine.SetPaused(true);
+		Engine.Run(1f);
+		Engine.SetPaused(false);
+		Engine.Run(0.5f);
+		Assert.Equal(1, Pauses);
 	}
 
 	[Fact]

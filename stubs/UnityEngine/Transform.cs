@@ -13,6 +13,7 @@ namespace UnityEngine {
 		Vector3 ls = Vector3.one;
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
+		public Transform root => parentT == null ? this : parentT.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 
