@@ -150,13 +150,13 @@ public class BGameStateManager : MonoBehaviour {
     public static void DebugRestart()
     {
         CurrentGameState = GameState.Title;
-        instance.StartCoroutine(cleanUpAndFadeToGame());
+        BSceneManager.Instance.StartFade(cleanUpAndLoadGame, null);
     }
 
-    private static System.Collections.IEnumerator cleanUpAndFadeToGame()
+    private static System.Collections.IEnumerator cleanUpAndLoadGame()
     {
         yield return instance.StartCoroutine(CleanUpGameplayWorld());
-        BSceneManager.FadeToGame();
+        SceneManager.LoadScene("Gameplay");
     }
 
     public static void RestartGame()

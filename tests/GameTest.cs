@@ -80,6 +80,17 @@ public abstract class GameTest : IDisposable
 		Engine.Run(seconds);
 	}
 
+	/// <summary>Runs <paramref name="act"/> and fails if the console shows an exception meanwhile.</summary>
+	protected static void NoException(Action act)
+	{
+		var log = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(log);
+		try { act(); }
+		finally { Console.SetOut(console); }
+		if (log.ToString().Contains("Exception")) Assert.Fail(log.ToString());
+	}
+
 	public void Dispose()
 	{
 		Engine.Reset();

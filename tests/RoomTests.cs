@@ -96,17 +96,12 @@ public class RoomTests : GameTest
 		StartRound();
 		EnterSecretRoom();
 		Click("PauseButton");
-		var log = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(log);
-		try
+		NoException(() =>
 		{
 			Click("Restart");
 			RunUntil(() => BGameStateManager.CurrentGameState == GameState.Loading, 10);
 			RunUntil(() => BGameStateManager.CurrentGameState == GameState.Gameplay, 20);
-		}
-		finally { Console.SetOut(console); }
-		if (log.ToString().Contains("Exception")) Assert.Fail(log.ToString());
+		});
 		Assert.NotEqual(GameEnvironment.Secret, EnvironmentManager.CurrentEnvironment);
 	}
 

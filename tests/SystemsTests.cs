@@ -281,6 +281,15 @@ public class SystemsTests : GameTest
 	public void DebugDropdownsRestartInTheChosenEnvironmentAndEquipTheChosenSkin()
 	{
 		StartRound();
+		// Falling blocks on: the one dropped at the player is past its half-way check when the menu opens.
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		BDifficultyManager.Instance.IncreaseBaseDifficulty();
+		var spawner = Object.FindObjectOfType<BIncomingBlockSpawner>();
+		spawner.StopHazardAndCleanUp();
+		Engine.Step(2);
+		spawner.RestartSpawning();
+		Engine.Run(3.65f);
+		Assert.Contains(Object.FindObjectsOfType<iTween>(), t => t.transform.parent == BWorldRenderer.Instance.BlockParent);
 		Click("DebugButton", 0.7f);
 		var skins = GameObject.Find("SkinDropdown").GetComponent<Dropdown>();
 		Assert.Equal(new[] { "Gumball" }, skins.options.Select(o => o.text));
@@ -292,9 +301,12 @@ public class SystemsTests : GameTest
 		Assert.Equal(Enum.GetNames(typeof(GameEnvironment)).Take(4), env.options.Select(o => o.text));
 		var other = EnvironmentManager.CurrentEnvironment == GameEnvironment.Ice ? GameEnvironment.Lava : GameEnvironment.Ice;
 		ScoreManager.OnRowChange(3);
-		env.value = (int)other;
-		RunUntil(() => State == GameState.Loading, 5f);
-		RunUntil(() => State == GameState.Gameplay, 15f);
+		NoException(() =>
+		{
+			env.value = (int)other;
+			RunUntil(() => State == GameState.Loading, 5f);
+			RunUntil(() => State == GameState.Gameplay, 15f);
+		});
 		Assert.Equal(other, EnvironmentManager.CurrentEnvironment);
 		// a fresh round: the old world and score are gone
 		Assert.Equal(0u, ScoreManager.CurrentScore);
