@@ -80,6 +80,14 @@ public abstract class GameTest : IDisposable
 		Engine.Run(seconds);
 	}
 
+	/// <summary>Stops a spawner and starts it again, as the portal does; its next drop or train comes 0.1 s later.</summary>
+	protected static void Restart(BHazardSpawner spawner)
+	{
+		spawner.StopHazardAndCleanUp();
+		Engine.Step(2);
+		spawner.RestartSpawning();
+	}
+
 	/// <summary>Runs <paramref name="act"/> and fails if the console shows an exception meanwhile.</summary>
 	protected static void NoException(Action act)
 	{

@@ -53,14 +53,6 @@ public class HazardTests : GameTest
 
 	static T Spawner<T>() where T : BHazardSpawner => UnityEngine.Object.FindObjectOfType<T>();
 
-	/// <summary>Stops a spawner and starts it again, as the portal does; its next drop or train comes 0.1 s later.</summary>
-	static void Restart(BHazardSpawner spawner)
-	{
-		spawner.StopHazardAndCleanUp();
-		Engine.Step(2);
-		spawner.RestartSpawning();
-	}
-
 	[Fact]
 	public void SpikesUnderThePlayerKillAndTheRoundEndsInResultsThenReplayBuildsTheNextEnvironment()
 	{

@@ -284,10 +284,7 @@ public class SystemsTests : GameTest
 		// Falling blocks on: the one dropped at the player is past its half-way check when the menu opens.
 		BDifficultyManager.Instance.IncreaseBaseDifficulty();
 		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		var spawner = Object.FindObjectOfType<BIncomingBlockSpawner>();
-		spawner.StopHazardAndCleanUp();
-		Engine.Step(2);
-		spawner.RestartSpawning();
+		Restart(Object.FindObjectOfType<BIncomingBlockSpawner>());
 		Engine.Run(3.65f);
 		Assert.Contains(Object.FindObjectsOfType<iTween>(), t => t.transform.parent == BWorldRenderer.Instance.BlockParent);
 		Click("DebugButton", 0.7f);
