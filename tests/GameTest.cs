@@ -80,11 +80,15 @@ public abstract class GameTest : IDisposable
 		Engine.Run(seconds);
 	}
 
-	/// <summary>Stops a spawner and starts it again, as the portal does; its next drop or train comes 0.1 s later.</summary>
-	protected static void Restart(BHazardSpawner spawner)
+	/// <summary>
+	/// Stops a spawner, raises the difficulty <paramref name="tiers"/> times once it has stopped (so no loop of
+	/// the old tier begins a drop), and starts it again, as the portal does; its next drop or train comes 0.1 s later.
+	/// </summary>
+	protected static void Restart(BHazardSpawner spawner, int tiers)
 	{
 		spawner.StopHazardAndCleanUp();
 		Engine.Step(2);
+		for (int i = 0; i < tiers; i++) BDifficultyManager.Instance.IncreaseBaseDifficulty();
 		spawner.RestartSpawning();
 	}
 

@@ -84,17 +84,14 @@ public class HazardTests : GameTest
 		RunUntil(() => Results, 6);
 
 		p = Replay();
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		Restart(Spawner<BIncomingBlockSpawner>());
+		Restart(Spawner<BIncomingBlockSpawner>(), 2);
 		RunUntil(() => State == GameState.Purgatory, 5);
 		Assert.Equal(1, fallingHits);
 		Assert.Same(p, World.Instance[p.x, p.y]);
 		RunUntil(() => Results, 6);
 
 		p = Replay();
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		Restart(Spawner<BProjectileSpawner>());
+		Restart(Spawner<BProjectileSpawner>(), 1);
 		Engine.Run(0.2f);
 		var train = Assert.Single(UnityEngine.Object.FindObjectsOfType<BProjectileTrainGenerator>());
 		Assert.Equal(Block.BlockSpaceToWorldSpace(0, p.y + 10).y, train.transform.position.y);
@@ -112,9 +109,7 @@ public class HazardTests : GameTest
 		Player.CurrentBoostBadge.ForceReady();
 		var p = Round(false);
 		Assert.True(p.ShieldActive);
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		Restart(Spawner<BIncomingBlockSpawner>());
+		Restart(Spawner<BIncomingBlockSpawner>(), 2);
 		float start = Time.time;
 		Engine.Run(0.2f);
 		Spike(p);

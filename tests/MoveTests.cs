@@ -114,10 +114,11 @@ public class MoveTests : GameTest
 		Assert.Equal(new Block[] { b1, t1, coin, null, t2 }, Enumerable.Range(0, 5).Select(i => W[x, y + (uint)i]));
 		Assert.Equal(y + 2, coin.y);
 
+		uint coins = Player.CoinCount;
 		Put(new CrateBlock(x - 2, y));
 		Click("Left", 2f);
 		Assert.Null(W[x - 2, y]);
-		Assert.InRange(Player.CoinCount, 1u, 4u);
+		Assert.InRange(Player.CoinCount - coins, 1u, 4u);
 		Assert.Equal((x - 1, y), (P.x, P.y));
 	}
 

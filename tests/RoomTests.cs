@@ -36,19 +36,20 @@ public class RoomTests : GameTest
 	public void KeysAndCoinsAreCollectedOnTouchAndCountedOnTheHud()
 	{
 		StartRound();
-		Assert.Equal(new[] { "0", "0", "0" }, new[] { Hud("Score"), Hud("CoinText"), Hud("KeyText") });
+		uint keys = Player.KeyCount, coins = Player.CoinCount; // the crane's drop may pick up the level's own
+		Assert.Equal(new[] { "0", coins.ToString(), keys.ToString() }, new[] { Hud("Score"), Hud("CoinText"), Hud("KeyText") });
 
 		var key = HopRightOnto((x, y) => new KeyBlock(x, y));
-		Assert.Equal(1u, Player.KeyCount);
+		Assert.Equal(keys + 1, Player.KeyCount);
 		Assert.DoesNotContain(key, W.AllBlocksSet);
 		Assert.True(key.TransformHandle == null);
-		Assert.Equal("1", Hud("KeyText"));
+		Assert.Equal((keys + 1).ToString(), Hud("KeyText"));
 
 		var coin = HopRightOnto((x, y) => new CoinBlock(x, y));
-		Assert.Equal(1u, Player.CoinCount);
+		Assert.Equal(coins + 1, Player.CoinCount);
 		Assert.DoesNotContain(coin, W.AllBlocksSet);
 		Assert.True(coin.TransformHandle == null);
-		Assert.Equal("1", Hud("CoinText"));
+		Assert.Equal((coins + 1).ToString(), Hud("CoinText"));
 		Assert.Equal(ScoreManager.CurrentScore.ToString(), Hud("Score"));
 		Assert.True(ScoreManager.CurrentScore >= 2);
 	}

@@ -256,12 +256,13 @@ public class SystemsTests : GameTest
 	public void J26_DebugMenuAddsCoinsSetsTogglesAndOpensTheSecretRoom()
 	{
 		StartRound();
+		uint coins = Player.CoinCount;
 		Click("DebugButton", 0.7f);
 		var debug = Object.FindObjectOfType<BDebugCallback>();
 		Assert.Equal((int)EnvironmentManager.CurrentEnvironment, debug.EnvironmentDropdown.value);
 		Click("AddCoins");
 		Click("AddCoins");
-		Assert.Equal(20000u, Player.CoinCount);
+		Assert.Equal(coins + 20000, Player.CoinCount);
 		Color background = Camera.main.backgroundColor;
 		Click("RandomizeColor");
 		Assert.NotEqual(background, Camera.main.backgroundColor);
@@ -282,9 +283,7 @@ public class SystemsTests : GameTest
 	{
 		StartRound();
 		// Falling blocks on: the one dropped at the player is past its half-way check when the menu opens.
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		BDifficultyManager.Instance.IncreaseBaseDifficulty();
-		Restart(Object.FindObjectOfType<BIncomingBlockSpawner>());
+		Restart(Object.FindObjectOfType<BIncomingBlockSpawner>(), 2);
 		Engine.Run(3.65f);
 		Assert.Contains(Object.FindObjectsOfType<iTween>(), t => t.transform.parent == BWorldRenderer.Instance.BlockParent);
 		Click("DebugButton", 0.7f);
