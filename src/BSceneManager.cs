@@ -33,7 +33,6 @@ public class BSceneManager : MonoBehaviour
 		}
 	}
 
-	public static void FadeToGame() { fadeToScene("Gameplay"); }
 	public static void FadeToTitle() { fadeToScene("Title"); }
 	public static void FadeToCollection() { fadeToScene("Collection"); }
 	public static void FadeToStory() { fadeToScene("Story"); }
