@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -13,12 +14,12 @@ public static class AdHelper
 	
 	public static void DisableRendering()
 	{
-		// Only objects active at this moment are captured; anything spawned during the ad is not
-		// touched by EnableRendering.
-		AllRects = GameObject.FindObjectsOfType<Renderer>();
-		AllCanvas = GameObject.FindObjectsOfType<Canvas>();
-		AllCoins = GameObject.FindObjectsOfType<BCoinPickup>();
-		AllLights = GameObject.FindObjectsOfType<BLightsBlinker>();
+		// Only objects active and enabled at this moment are captured; anything spawned during the ad,
+		// or hidden before it, is not touched by EnableRendering.
+		AllRects = GameObject.FindObjectsOfType<Renderer>().Where(c => c.enabled).ToArray();
+		AllCanvas = GameObject.FindObjectsOfType<Canvas>().Where(c => c.enabled).ToArray();
+		AllCoins = GameObject.FindObjectsOfType<BCoinPickup>().Where(c => c.enabled).ToArray();
+		AllLights = GameObject.FindObjectsOfType<BLightsBlinker>().Where(c => c.enabled).ToArray();
 		for (int i = 0; i < AllRects.Length; i++)
 		{
 			AllRects[i].enabled = false;

@@ -168,12 +168,15 @@ public class HazardTests : GameTest
 		RunUntil(() => Overlay("ReviveOverlayCanvas"), 6);
 		Assert.Equal(GameState.Purgatory, State);
 		Assert.Equal(0, Rounds);
-		Click("Revive", 0);
-		// While the ad plays the game is not drawn.
 		var look = p.PlayerGameObject.GetComponent<MeshRenderer>();
+		var hidden = UnityEngine.Object.FindObjectsOfType<Renderer>().First(r => r != look);
+		hidden.enabled = false;
+		Click("Revive", 0);
+		// While the ad plays the game is not drawn; what was hidden before it stays hidden after it.
 		Assert.False(look.enabled);
 		RunUntil(() => p.IsInvulnerable, 5);
 		Assert.True(look.enabled);
+		Assert.False(hidden.enabled);
 		Assert.Equal(GameState.Gameplay, State);
 		Assert.Contains("SHOW_ENDED", FreeWheelNativeController.Current.Sent);
 		Assert.True(Player.HasSeenFirstReviveOpp);
