@@ -69,7 +69,7 @@ public class BCreditTextScroll : BUICallback {
   }
 
   private void Start() {
-    TextAsset creditText = Resources.Load("Prefabs/UI/credits.txt") as TextAsset;
+    TextAsset creditText = Resources.Load("Prefabs/UI/credits") as TextAsset;
     // Splitting on '\n' keeps any '\r' on each line, and a trailing newline yields an empty last
     // line.
     lines = new LinkedList<string>(creditText.text.Split(new char[]{'\n'}));

@@ -18,7 +18,7 @@ namespace UnityEngine {
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-		/// <summary>Resources/&lt;path&gt;.json is a prefab (an inactive template); Resources/&lt;path&gt; or &lt;path&gt;.txt a text asset; otherwise a blank placeholder of the type.</summary>
+		/// <summary>Resources/&lt;path&gt;.json is a prefab (an inactive template); Resources/&lt;path&gt;.txt or .json a text asset (a path given with its extension finds nothing, as in the engine); otherwise a blank placeholder of the type.</summary>
 		public static Object Load(string path, Type type) {
 			string key = path + "|" + type.FullName;
 			if (cache.TryGetValue(key, out var hit) && hit) return hit;
@@ -29,7 +29,7 @@ namespace UnityEngine {
 				var g = PrefabJson.Load(path, file + ".json");
 				r = type.IsInstanceOfType(g) ? g : g.GetComponent(type);
 			} else if (type == typeof(Object) || type == typeof(TextAsset)) {
-				foreach (var f in new[] { file, file + ".txt", file + ".json" })
+				foreach (var f in new[] { file + ".txt", file + ".json" })
 					if (File.Exists(f)) { r = new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(path) }; break; }
 			}
 			if ((object)r == null) r = Placeholder(Path.GetFileName(path), type);
