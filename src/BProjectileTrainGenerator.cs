@@ -56,7 +56,7 @@ public class BProjectileTrainGenerator : MonoBehaviour
     {
       // The train is activated once the player is within 8 blocks below it, and recentred on the
       // camera x.
-      if (transform.position.y > Player.PlayerBlock.TransformHandle.position.y + inRangeWorldSpaceDeltaY)
+      if (transform.position.y < Player.PlayerBlock.TransformHandle.position.y + inRangeWorldSpaceDeltaY)
       {
         inRange = true;
         var pos = transform.position;

@@ -95,6 +95,9 @@ public class HazardTests : GameTest
 		Engine.Run(0.2f);
 		var train = Assert.Single(UnityEngine.Object.FindObjectsOfType<BProjectileTrainGenerator>());
 		Assert.Equal(Block.BlockSpaceToWorldSpace(0, p.y + 10).y, train.transform.position.y);
+		// Ten rows below it the player is out of range: the train's balls stay in.
+		Engine.Run(0.5f);
+		Assert.Empty(train.GetComponentsInChildren<BProjectileHazard>());
 		World.Instance.MoveBlockTo(p, p.x, p.y + 10);
 		RunUntil(() => State == GameState.Purgatory, 8);
 		Assert.Equal(typeof(BProjectileHazard), hazardHits[1]);
