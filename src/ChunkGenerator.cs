@@ -92,7 +92,7 @@ public class ChunkGenerator
             // Without the tutorial, each non-centre column of the pyramid's width is filled with
             // breakable blocks from above the pyramid up to its first existing block. A column
             // with no block above loops until Exists reports one.
-            for (int x = -maxX; x <= maxX; x++)
+            for (int x = 1 - maxX; x < maxX; x++)
             {
                 if (x == 0) continue;
 

@@ -26,8 +26,10 @@ public class GenerationTests : GameTest
 			for (int x = -(int)y; x <= y; x++)
 				Assert.True(y == BaseY && x == 0 ? w[x, y].isBase<TraversableBlock>() : w[x, y].isBase<BreakableBlock>(), "pyramid " + x + "," + y);
 		Assert.Equal(new[] { 0, (int)BaseY + 1 }, new[] { Player.PlayerBlock.x, (int)Player.PlayerBlock.y });
-		for (int x = -4; x <= 4; x++)
+		for (int x = -(int)BaseY; x <= BaseY; x++)
 			Assert.True(x == 0 || w[x, BaseY + 1] is BreakableBlock, "side fill " + x);
+		// The side fill keeps to the pyramid's width; blocks beyond it belong to chunks.
+		Assert.All(w.AllBlocksSet.Where(b => b.y > BaseY && b.ChunkHandle == null && b.isBase<BreakableBlock>()), b => Assert.InRange(b.x, -(int)BaseY, (int)BaseY));
 
 		// Every chunk forks off its parent's end, one column out and one row up, with the tier's rows and slope.
 		var chunks = w.AllBlocksSet.Select(b => b.ChunkHandle).Where(c => c != null).Distinct().ToList();
