@@ -122,7 +122,7 @@ public class World
                         Player.PlayerBlock.UpdateLocationAndTransform(db.x, db.y, true, null, null);
                         // Transform was set just above, so only the grid is updated; the door's
                         // entry is replaced by the player.
-                        instance.MoveBlockTo(Player.PlayerBlock, db.x, db.y, false);
+                        instance.Blocks[db.x][db.y] = Player.PlayerBlock;
                         doorFound = true;
                         break;
                     }

@@ -66,6 +66,7 @@ public class RoomTests : GameTest
 		Assert.Equal(GameEnvironment.Secret, EnvironmentManager.CurrentEnvironment);
 		Assert.NotSame(mainWorld, W);
 		Assert.Contains(W.AllBlocksSet.OfType<DoorBlock>(), d => d.x == P.x && d.y == P.y);
+		Assert.Same(P, W[P.x, P.y]);
 		Assert.Contains((GameCenterConstants.AchFirstSecretRoom, 100.0), Social.ReportedProgress);
 		uint score = ScoreManager.CurrentScore;
 
