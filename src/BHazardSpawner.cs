@@ -28,6 +28,7 @@ public class BHazardSpawner : MonoBehaviour
       {
         Destroy(helper);
       }
+      spawner.helperAssets.Clear();
     }
   }
 
