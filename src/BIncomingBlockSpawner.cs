@@ -35,6 +35,15 @@ public class BIncomingBlockSpawner : BHazardSpawner
 
   public override void RestartSpawning()
   {
+    // Drops cut off by the stop never land: their cells are freed and their visuals go.
+    foreach (var block in currentlyBeingAdded)
+    {
+      if (block.TransformHandle)
+      {
+        Destroy(block.TransformHandle.gameObject);
+      }
+    }
+    currentlyBeingAdded.Clear();
     base.RestartSpawning();
     StartCoroutine(helperSpawner());
   }

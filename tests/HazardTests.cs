@@ -85,6 +85,9 @@ public class HazardTests : GameTest
 
 		p = Replay();
 		Restart(Spawner<BIncomingBlockSpawner>(), 2);
+		// A stop while a block is on its way to the player's cell frees the cell for the next drop.
+		Engine.Run(0.5f);
+		Restart(Spawner<BIncomingBlockSpawner>(), 0);
 		RunUntil(() => State == GameState.Purgatory, 5);
 		Assert.Equal(1, fallingHits);
 		Assert.Same(p, World.Instance[p.x, p.y]);
