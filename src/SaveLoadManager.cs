@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -134,7 +135,19 @@ public class SaveLoadManager
 
             var bf = new BinaryFormatter();
             var file = File.Open(filePath, FileMode.Open);
-            var saveFile = (SaveLoadManager) bf.Deserialize(file);
+            SaveLoadManager saveFile;
+            try
+            {
+                saveFile = (SaveLoadManager) bf.Deserialize(file);
+            }
+            catch (SerializationException)
+            {
+                // A corrupt, truncated or outdated file is replaced by the defaults, as a missing one is.
+                file.Close();
+                saveLoadBlocked = false;
+                SaveDefaultValues();
+                return;
+            }
             file.Close();
 
             Player.UnlockedSkins = saveFile.unlockedSkins == null ? new List<Skin>() : saveFile.unlockedSkins.ToList();

@@ -99,7 +99,7 @@ public class SystemsTests : GameTest
 	}
 
 	[Fact]
-	public void MissingSaveFileLoadsAndWritesTheDefaults()
+	public void MissingOrCorruptSaveFileLoadsAndWritesTheDefaults()
 	{
 		string file = Path.Combine(SaveDir, "savedgame.dat");
 		Player.CoinCount = 9;
@@ -115,6 +115,17 @@ public class SystemsTests : GameTest
 		Player.CoinCount = 9;
 		SaveLoadManager.Load();
 		Assert.Equal(0u, Player.CoinCount);
+
+		// A corrupt file loads as the defaults, and later saves still land.
+		File.WriteAllText(file, "not a save");
+		Player.CoinCount = 9;
+		SaveLoadManager.Load();
+		Assert.Equal(0u, Player.CoinCount);
+		Player.CoinCount = 9;
+		SaveLoadManager.Save();
+		Player.CoinCount = 0;
+		SaveLoadManager.Load();
+		Assert.Equal(9u, Player.CoinCount);
 	}
 
 	[Fact]
