@@ -129,10 +129,9 @@ public static class OverlayInstantiater
 					"ignoretimescale", true,
 					"islocal", true));
             }
-            else
+            else if ( moveStack.Peek() )
             {
-                currentOverlay.transform.position = Vector3.Project( currentOverlay.transform.position,
-                                                                     Vector3.forward + Vector3.right );
+                currentOverlay.transform.position -= Vector3.right * currentOverlay.GetComponent<RectTransform>().rect.width;
             }
         }
     }
@@ -173,7 +172,8 @@ public static class OverlayInstantiater
             currentOverlay = null;
             if ( stackedOverlay.Count > 0 )
             {
-                currentOverlay = stackedOverlay.Pop();
+                // moveStackedBackOnScreen below takes it off the stack and back on screen.
+                currentOverlay = stackedOverlay.Peek();
             }
         }
         else

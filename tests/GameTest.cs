@@ -22,6 +22,13 @@ public abstract class GameTest : IDisposable
 		.Where(f => !f.IsLiteral && !f.IsInitOnly)
 		.Select(f => (f, Copy(f.GetValue(null)))).ToList();
 
+	/// <summary>Read-only collections that are empty at launch (the overlay stacks); a relaunch empties them again.</summary>
+	static readonly List<ICollection> launchEmpty = typeof(Player).Assembly.GetTypes()
+		.Where(t => !t.ContainsGenericParameters)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => f.IsInitOnly).Select(f => f.GetValue(null) as ICollection)
+		.Where(c => c != null && !(c is Array) && c.Count == 0).ToList();
+
 	/// <summary>A copy of a static's value, so that lists filled during a test do not carry into the next.</summary>
 	static object Copy(object value)
 	{
@@ -46,6 +53,7 @@ public abstract class GameTest : IDisposable
 	{
 		Engine.Reset();
 		foreach (var (field, value) in launchStatics) field.SetValue(null, Copy(value));
+		foreach (var collection in launchEmpty) collection.GetType().GetMethod("Clear").Invoke(collection, null);
 		Application.persistentDataPath = SaveDir;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		FreeWheelNativeController.Install();

@@ -123,7 +123,11 @@ public class MenuTests : GameTest
 		Player.SetCoinCountFromLoad(300);
 		SaveLoadManager.Save();
 		Click("ResetData", 1f);
-		Click("ConfirmReset", 3f);
+		Click("ConfirmReset", 0);
+		// Behind the curtains the whole stack is closed, the settings under the confirm included.
+		RunUntil(() => Overlay("ResetConfirmOverlayCanvas") == null, 2);
+		Assert.Null(Overlay("SettingsOverlayCanvas"));
+		Engine.Run(1.4f);
 		Assert.Equal("Title", Scene);
 		Assert.Equal(0u, Player.CoinCount);
 		Assert.False(Player.HasSeenAgreement);
