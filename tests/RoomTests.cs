@@ -60,9 +60,10 @@ public class RoomTests : GameTest
 		StartRound();
 		var env = EnvironmentManager.CurrentEnvironment;
 		var mainWorld = W;
+		uint keys = Player.KeyCount; // the crane's drop may pick up the level's own
 		EnterSecretRoom();
-		Assert.Equal(0u, Player.KeyCount);
-		Assert.Equal("0", Hud("KeyText"));
+		Assert.Equal(keys, Player.KeyCount);
+		Assert.Equal(keys.ToString(), Hud("KeyText"));
 		Assert.Equal(GameEnvironment.Secret, EnvironmentManager.CurrentEnvironment);
 		Assert.NotSame(mainWorld, W);
 		Assert.Contains(W.AllBlocksSet.OfType<DoorBlock>(), d => d.x == P.x && d.y == P.y);
@@ -72,7 +73,7 @@ public class RoomTests : GameTest
 
 		HopRightOnto((x, y) => new DoorBlock(x, y, false), 0.2f);
 		RunUntil(() => !World.InSpecial && BGameStateManager.CurrentGameState == GameState.Gameplay, 5);
-		Assert.Equal(0u, Player.KeyCount);
+		Assert.Equal(keys, Player.KeyCount);
 		Assert.Equal(env, EnvironmentManager.CurrentEnvironment);
 		Assert.Same(mainWorld, W);
 		Assert.Same(P, W[P.x, P.y]);
@@ -85,6 +86,7 @@ public class RoomTests : GameTest
 	public void ADoorWithoutAKeyStaysShut()
 	{
 		StartRound();
+		Player.KeyCount = 0; // the crane's drop may pick up the level's own
 		var door = HopRightOnto((x, y) => new DoorBlock(x, y, true), 2);
 		Assert.False(door.HasBeenEntered);
 		Assert.False(World.InSpecial);
