@@ -289,9 +289,9 @@ public class BLoadingScreen : MonoBehaviour
     private IEnumerator doRotateInTweens(GameObject _target, float _startRotation, float _settleTime)
     {
         _target.transform.Rotate(new Vector3(0,0,_startRotation));
-        // Unlike the later steps this tween does not ignore time scale, while the wait below
-        // counts real time.
+        // Like the later steps this tween ignores time scale, as the wait below counts real time.
         iTween.RotateTo(_target, iTween.Hash(new object[]{
+            "ignoretimescale", true,
             "z", _startRotation*1.2f,
             "time", slideInTime*(0.95f),
             "easetype", iTween.EaseType.easeInOutQuad
