@@ -69,9 +69,9 @@ public class BTitleCallback : BUICallback {
         // The drop runs in three chained tweens: 70% of 1.3 s (0.91 s) falling to 20 below the
         // end, then about 0.21 s up to 10 above, then about 0.18 s settling at the end. The delays
         // equal the running sums.
-        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoParentRectTrans.anchoredPosition, "to", logoEndingPos + new Vector2(logoParentRectTrans.anchoredPosition.x, -20), "time", logoFallInTime * 0.7f, "easetype", iTween.EaseType.easeOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
-        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoEndingPos + new Vector2(logoParentRectTrans.anchoredPosition.x, -20), "to", logoEndingPos + new Vector2(logoParentRectTrans.anchoredPosition.x, 10), "time", logoFallInTime * 0.32f / 2f, "delay", logoFallInTime * 0.7f, "easetype", iTween.EaseType.easeInOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
-        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoEndingPos + new Vector2(logoParentRectTrans.anchoredPosition.x, 10), "to", logoEndingPos, "time", logoFallInTime * 0.28f / 2f, "delay", logoFallInTime * 0.7f + logoFallInTime * 0.32f / 2, "easetype", iTween.EaseType.easeInOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
+        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoParentRectTrans.anchoredPosition, "to", logoEndingPos + new Vector2(0, -20), "time", logoFallInTime * 0.7f, "easetype", iTween.EaseType.easeOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
+        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoEndingPos + new Vector2(0, -20), "to", logoEndingPos + new Vector2(0, 10), "time", logoFallInTime * 0.32f / 2f, "delay", logoFallInTime * 0.7f, "easetype", iTween.EaseType.easeInOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
+        iTween.ValueTo(LogoParent, iTween.Hash( "from", logoEndingPos + new Vector2(0, 10), "to", logoEndingPos, "time", logoFallInTime * 0.28f / 2f, "delay", logoFallInTime * 0.7f + logoFallInTime * 0.32f / 2, "easetype", iTween.EaseType.easeInOutQuad, "onupdatetarget", gameObject, "onupdate", "updateLogoPos"));
 
         // Scale-in starts 1 s after the logo and lasts 0.4 s; easeOutBack overshoots past 1
         // briefly.
