@@ -89,7 +89,7 @@ public class BTurretHazard : BHazard
   /// </summary>
   private void doBail()
   {
-    iTween.ScaleTo(Cloud, iTween.Hash("y", 1.0f, "time", scaleTime, "oncomplete", "turnOffClouds", "oncompletetarget", gameObject));
+    iTween.ScaleTo(Cloud, iTween.Hash("y", 0.0f, "time", scaleTime, "oncomplete", "turnOffClouds", "oncompletetarget", gameObject));
     iTween.ScaleTo(Beam, iTween.Hash("y", 0.0f, "time", scaleTime, "oncomplete", "turnOffBeam", "oncompletetarget", gameObject));
     col.enabled = false;
   }
