@@ -33,7 +33,7 @@ public static class DesignedSetGenerator
                 fillChunkWithValley(_ch, getStringChunkForType(types.valley));
                 break;
             case types.random:
-                List<types> cand = Enum.GetNames(typeof (types)).Cast<types>().Where(t => t != types.random).ToList();
+                List<types> cand = Enum.GetValues(typeof (types)).Cast<types>().Where(t => t != types.random).ToList();
                 fillChunk(_ch, cand[Random1.Range(0, cand.Count)]);
                 break;
         }
