@@ -61,9 +61,10 @@ public class FreeWheelController : MonoBehaviour
 		} 
 		else if (instance != this) 
 		{
-			// A duplicate destroys itself but still runs the init below, re-pointing the native
-			// callback at its own object name.
+			// A duplicate destroys itself and skips the init below, so the native callback stays
+			// on the first instance.
 			Destroy(gameObject);
+			return;
 		}
 		
 		// pull the premotion and wakeup ad profile IDs based on the platform we are currently in.
