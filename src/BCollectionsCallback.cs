@@ -468,12 +468,16 @@ public class BCollectionsCallback : BUICallback {
 	}
 
 	private IEnumerator deactivateButtonWithAnim(GameObject _button) {
+		int item = nearestX;
 		_button.GetComponent<Animator>().enabled = false;
 		iTween.ScaleTo(_button, iTween.Hash("scale", Vector3.zero, "time", 0.3f, "easetype", iTween.EaseType.easeInBack));
 		// Waits for the 0.3 second shrink to finish, then hides the button and restores its
-		// animator and scale, so the button reappears normally the next time it is shown.
+		// animator and scale, so the button reappears normally the next time it is shown. After a
+		// scroll to another item meanwhile, the button stays as Update set it for that item.
 		yield return new WaitForSeconds(0.3f);
-		_button.SetActive(false);
+		if (item == nearestX) {
+			_button.SetActive(false);
+		}
 		_button.GetComponent<Animator>().enabled = true;
 		_button.transform.localScale = Vector3.one;
 	}
