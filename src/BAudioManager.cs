@@ -307,7 +307,7 @@ public class BAudioManager : MonoBehaviour {
 	{
 		if (currentAmbienceSource != null)
 		{
-			Destroy(currentAmbienceSource);
+			Destroy(currentAmbienceSource.gameObject);
 		}
 	}
 
