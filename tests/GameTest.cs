@@ -16,16 +16,18 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-	static readonly List<(FieldInfo field, object value)> launchStatics = typeof(Player).Assembly.GetTypes()
+	/// <summary>The game's static fields other than constants.</summary>
+	static readonly FieldInfo[] gameStatics = typeof(Player).Assembly.GetTypes()
 		.Where(t => !t.ContainsGenericParameters)
 		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Where(f => !f.IsLiteral).ToArray();
+
+	static readonly List<(FieldInfo field, object value)> launchStatics = gameStatics
+		.Where(f => !f.IsInitOnly)
 		.Select(f => (f, Copy(f.GetValue(null)))).ToList();
 
 	/// <summary>Read-only collections that are empty at launch (the overlay stacks); a relaunch empties them again.</summary>
-	static readonly List<ICollection> launchEmpty = typeof(Player).Assembly.GetTypes()
-		.Where(t => !t.ContainsGenericParameters)
-		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+	static readonly List<ICollection> launchEmpty = gameStatics
 		.Where(f => f.IsInitOnly).Select(f => f.GetValue(null) as ICollection)
 		.Where(c => c != null && !(c is Array) && c.Count == 0).ToList();
 
