@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class AdHelper 
 {
-	private static Renderer[] AllRects;
+	private static Renderer[] AllRenderers;
 	private static Canvas[] AllCanvas;
 	private static BCoinPickup[] AllCoins;
 	private static BLightsBlinker[] AllLights;
@@ -16,13 +16,13 @@ public static class AdHelper
 	{
 		// Only objects active and enabled at this moment are captured; anything spawned during the ad,
 		// or hidden before it, is not touched by EnableRendering.
-		AllRects = GameObject.FindObjectsOfType<Renderer>().Where(c => c.enabled).ToArray();
+		AllRenderers = GameObject.FindObjectsOfType<Renderer>().Where(c => c.enabled).ToArray();
 		AllCanvas = GameObject.FindObjectsOfType<Canvas>().Where(c => c.enabled).ToArray();
 		AllCoins = GameObject.FindObjectsOfType<BCoinPickup>().Where(c => c.enabled).ToArray();
 		AllLights = GameObject.FindObjectsOfType<BLightsBlinker>().Where(c => c.enabled).ToArray();
-		for (int i = 0; i < AllRects.Length; i++)
+		for (int i = 0; i < AllRenderers.Length; i++)
 		{
-			AllRects[i].enabled = false;
+			AllRenderers[i].enabled = false;
 		}
 		for (int i = 0; i < AllCanvas.Length; i++)
 		{
@@ -42,14 +42,14 @@ public static class AdHelper
 	public static void EnableRendering()
 	{
 		// Without a prior DisableRendering this does nothing, so a repeated call is harmless.
-		if (AllRects == null)
+		if (AllRenderers == null)
 			return;
 
-		for (int i = 0; i < AllRects.Length; i++)
+		for (int i = 0; i < AllRenderers.Length; i++)
 		{
 			// Objects destroyed while the ad was showing compare to null and are skipped.
-			if (AllRects[i] != null)
-				AllRects[i].enabled = true;
+			if (AllRenderers[i] != null)
+				AllRenderers[i].enabled = true;
 		}
 		for (int i = 0; i < AllCanvas.Length; i++)
 		{
@@ -68,7 +68,7 @@ public static class AdHelper
 		}
 
 		// Clearing the arrays makes a second EnableRendering a no-op and releases the references.
-		AllRects = null;
+		AllRenderers = null;
 		AllCanvas = null;
 		AllCoins = null;
 		AllLights = null;

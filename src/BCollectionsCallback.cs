@@ -122,12 +122,12 @@ public class BCollectionsCallback : BUICallback {
 		}
 
 		float currentX = CollectionScrollRect.horizontalNormalizedPosition;
-		float currentItemCount = currentContent.transform.childCount - 1;
+		float lastItemIndex = currentContent.transform.childCount - 1;
 
 		// Snap index for the focused item: round(position * (count - 1)), clamped. With 5 items
 		// and position 0.6, 4 * 0.6 + 0.5 = 2.9, which truncates to index 2. A single item gives a
-		// count of 0, so the index stays 0.
-		nearestX = Mathf.Clamp((int)(currentItemCount * currentX + 0.5f), 0, (int)currentItemCount);
+		// last index of 0, so the index stays 0.
+		nearestX = Mathf.Clamp((int)(lastItemIndex * currentX + 0.5f), 0, (int)lastItemIndex);
 		// lastNearestX is -1 at start and after every tab switch, so the first frame after either
 		// one always refreshes the scales, name, description and buttons.
 		if (nearestX != lastNearestX) {
@@ -186,7 +186,7 @@ public class BCollectionsCallback : BUICallback {
 	}
 
 	private IEnumerator scrollToItem() {
-		float currentItemCount = currentContent.transform.childCount - 1;
+		float lastItemIndex = currentContent.transform.childCount - 1;
 
 		// Waits until the inertial fling slows below 500 units per second before snapping, so the
 		// snap does not fight the scroll momentum.
@@ -199,17 +199,17 @@ public class BCollectionsCallback : BUICallback {
 		// Same rounding as Update, turned back into a normalized position. With 5 items and
 		// position 0.62, 4 * 0.62 + 0.5 = 2.98 truncates to 2, and 2 / 4 = 0.5. With only one item
 		// this divides 0 by 0.
-		float nearestX = (int)(currentItemCount * normalizedScrollX + 0.5f) / currentItemCount;
-		nearestX = Mathf.Clamp01(nearestX);
+		float nearestPosition = (int)(lastItemIndex * normalizedScrollX + 0.5f) / lastItemIndex;
+		nearestPosition = Mathf.Clamp01(nearestPosition);
 
 		// Lerps from the release position to the snapped position over 0.2 seconds. The assignment
 		// after the loop lands it exactly on the target, because the timer may step past 0.2.
 		for (float timer = 0.0f; timer <= 0.2f; timer += Time.deltaTime) {
-			CollectionScrollRect.horizontalNormalizedPosition = Mathf.Lerp(normalizedScrollX, nearestX, timer / 0.2f);
+			CollectionScrollRect.horizontalNormalizedPosition = Mathf.Lerp(normalizedScrollX, nearestPosition, timer / 0.2f);
 			yield return null;
 		}
 
-		CollectionScrollRect.horizontalNormalizedPosition = nearestX;
+		CollectionScrollRect.horizontalNormalizedPosition = nearestPosition;
 		snapToDiscreteCoroutine = null;
 	}
 

@@ -135,11 +135,11 @@ public class BIncomingBlockSpawner : BHazardSpawner
           }
           currentlyBeingAdded.Add(b);
 
-          GameObject ret = reticulePool.Acquire();
-          ret.transform.position = Block.BlockSpaceToWorldSpace(_x, _y);
-          helperAssets.Add(ret);
+          GameObject reticule = reticulePool.Acquire();
+          reticule.transform.position = Block.BlockSpaceToWorldSpace(_x, _y);
+          helperAssets.Add(reticule);
           allBlinkCoroutines.Add(
-            StartCoroutine(blinkReticleAndBringInBlock(ret.GetComponent<tk2dSprite>(), b, _quick)));
+            StartCoroutine(blinkReticleAndBringInBlock(reticule.GetComponent<tk2dSprite>(), b, _quick)));
         }
       }
     }
@@ -155,9 +155,9 @@ public class BIncomingBlockSpawner : BHazardSpawner
       {
         StopCoroutine(routine);
       }
-      foreach (var block in helperAssets)
+      foreach (var reticule in helperAssets)
       {
-        reticulePool.Release(block);
+        reticulePool.Release(reticule);
       }
       foreach (var block in currentlyBeingAdded)
       {

@@ -202,14 +202,14 @@ public class BLoadingScreen : MonoBehaviour
         l2RectTrans.anchoredPosition = new Vector2(-576f - l2RectTrans.rect.width/2f, l2RectTrans.anchoredPosition.y);
 
         // reset rotation and enable the curtains
-        GameObject[] textToEnable = new GameObject[] {
+        GameObject[] curtains = new GameObject[] {
             CurtainL1, CurtainL2, CurtainR1, CurtainR2
         };
-        foreach(GameObject cur in textToEnable)
+        foreach(GameObject curtain in curtains)
         {
             // Clears the tilt left by doRotateOutTweens before the panels appear again.
-            cur.transform.rotation = Quaternion.identity;
-            cur.SetActive(true);
+            curtain.transform.rotation = Quaternion.identity;
+            curtain.SetActive(true);
         }
         iTween.ValueTo(CurtainR2, iTween.Hash(new object[]{
             "ignoretimescale", true,

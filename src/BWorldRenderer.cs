@@ -172,8 +172,8 @@ public class BWorldRenderer : MonoBehaviour {
 	/// </summary>
 	private IEnumerator hideUnSeeableBlocks() {
 		var blocks = World.Instance.Blocks;
-		Action<int> hideImpl = (int a) => {
-			int x = Player.PlayerBlock.x + a;
+		Action<int> hideImpl = (int delX) => {
+			int x = Player.PlayerBlock.x + delX;
 			if (blocks.ContainsKey(x)) {
 				var byX = blocks[x];
 				var byYs = byX.Values;
@@ -183,7 +183,7 @@ public class BWorldRenderer : MonoBehaviour {
 					if (block == Player.PlayerBlock) {
 						continue;
 					}
-					bool xCheck = Mathf.Abs(a) < 6;
+					bool xCheck = Mathf.Abs(delX) < 6;
 					bool yCheck = Mathf.Abs((int)(Player.PlayerBlock.y - block.y)) < 25;
 					if (xCheck && yCheck && block.TransformHandle == null) {
 						GameObject blockVisual = block.CreateVisual();

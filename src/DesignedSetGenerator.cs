@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Random = System.Random;
-using Object = System.Object;
-using Random1 = UnityEngine.Random;
+using Random = UnityEngine.Random;
 
 public static class DesignedSetGenerator
 {
@@ -34,7 +32,7 @@ public static class DesignedSetGenerator
                 break;
             case types.random:
                 List<types> cand = Enum.GetValues(typeof (types)).Cast<types>().Where(t => t != types.random).ToList();
-                fillChunk(_ch, cand[Random1.Range(0, cand.Count)]);
+                fillChunk(_ch, cand[Random.Range(0, cand.Count)]);
                 break;
         }
     }
@@ -63,7 +61,7 @@ public static class DesignedSetGenerator
     {
         if (_number == 1)
         {
-            return new BreakableBlock(_x, _y, (uint) Random1.Range(1, 4));
+            return new BreakableBlock(_x, _y, (uint) Random.Range(1, 4));
         }
         if (_number == 2)
         {
@@ -138,7 +136,7 @@ public static class DesignedSetGenerator
                     }
                     else
                     {
-                        int randLen = Random1.Range(1, countLength + 1);
+                        int randLen = Random.Range(1, countLength + 1);
                         for (int b = 0; b <= randLen; b++)
                         {
                             changeValueAtIndex(lines, col, (uint) (row - b), '1');

@@ -52,8 +52,8 @@ public class PfxPoolManager {
   /// </summary>
   static GameObject getAnimPlusAutoFadePfx(ObjectPool _pool, GameObject _mimic) {
     GameObject instance = _pool.Acquire(_mimic);
-    BFadeOutOverAnim bSEffect = instance.GetComponent<BFadeOutOverAnim>();
-    bSEffect.PoolHandle = _pool;
+    BFadeOutOverAnim fadeOut = instance.GetComponent<BFadeOutOverAnim>();
+    fadeOut.PoolHandle = _pool;
 
     return instance;
   }

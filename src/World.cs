@@ -210,19 +210,19 @@ public class World
         // Rows of column 0 in ascending order; the column must exist and be non-empty. The player
         // goes above the top block, or above the last block before the first gap. Example: rows
         // 0,1,2,5 put the player at y 3.
-        var newBlocksDict = Blocks[0].OrderBy(bl => bl.Key).ToList();
-        Block start = newBlocksDict[newBlocksDict.Count - 1].Value;
+        var sortedRows = Blocks[0].OrderBy(bl => bl.Key).ToList();
+        Block start = sortedRows[sortedRows.Count - 1].Value;
 
 
-        for (int x = 1; x < newBlocksDict.Count; ++x)
+        for (int i = 1; i < sortedRows.Count; ++i)
         {
-            var prevUint = newBlocksDict[x - 1].Key;
-            // Keys are sorted and distinct, so Key is above prevUint and the uint subtraction
+            var prevRow = sortedRows[i - 1].Key;
+            // Keys are sorted and distinct, so Key is above prevRow and the uint subtraction
             // cannot wrap.
-            if(newBlocksDict[x].Key - 1 != prevUint)
+            if(sortedRows[i].Key - 1 != prevRow)
             {
                 // gap
-                start = newBlocksDict[x - 1].Value;
+                start = sortedRows[i - 1].Value;
                 break;
             }
         }
