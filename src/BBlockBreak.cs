@@ -84,11 +84,8 @@ public class BBlockBreak : MonoBehaviour {
 					crateSmoke.transform.position = targetBlock.TransformHandle.position + new Vector3(0f, GameplayCameraSettings.BlockSize * .6f, 0f);
 					BAudioManager.Instance.PlayCrateBreakSFX();
 
-					GameObject coins = new GameObject("CoinsFromCrates instance") {
-						transform = {
-							position = targetBlock.TransformHandle.position
-						}
-					};
+					GameObject coins = new GameObject("CoinsFromCrates instance");
+					coins.transform.position = targetBlock.TransformHandle.position;
 					coins.AddComponent<BCoinsFromCrates>();
 				}
 				else {

@@ -9,8 +9,7 @@ public class BCreditsScene : MonoBehaviour {
     // affect the wait.
     StartCoroutine(BAudioManager.Instance.PlayMusic(BAudioManager.Instance.ResultsSong, null, 0f, 0.5f));
     
-    GameObject gobj = gameObject;
-    BCreditTextScroll scroll = gobj.GetComponent<BCreditTextScroll>();
+    BCreditTextScroll scroll = GetComponent<BCreditTextScroll>();
     yield return StartCoroutine(BCoroutine.WaitForRealSecondsImpl(1.5f));
     scroll.AllowScrolling = true;
     

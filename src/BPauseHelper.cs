@@ -14,8 +14,7 @@ public class BPauseHelper : MonoBehaviour
 				BPauseCallback.UnPauseFromEscapeKey();
 			else
 			{
-				BUICallback bUICallback = GetComponent<BUICallback>() as BUICallback;
-				bUICallback.OpenPauseMenu(GetComponent<BWidgetLauncher>());
+				GetComponent<BUICallback>().OpenPauseMenu(GetComponent<BWidgetLauncher>());
 			}
 		}
 	}

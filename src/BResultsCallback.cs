@@ -144,11 +144,11 @@ public class BResultsCallback : BUICallback
 	protected override void Awake()
 	{
 		base.Awake();
-		var canvas = GetComponent<Canvas>() as Canvas;
+		var canvas = GetComponent<Canvas>();
 		canvas.worldCamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
 		canvas.sortingLayerName = "UI";
 		canvas.planeDistance = 1;
-		timerText = FreeBanner.GetComponentInChildren<Text>() as Text;
+		timerText = FreeBanner.GetComponentInChildren<Text>();
 	}
 
 	private IEnumerator Start()

@@ -47,11 +47,6 @@ public class FreeWheelController : MonoBehaviour
 	
 	public static FreeWheelController instance = null;
 	
-	/// <summary>
-	/// Never read or written in the shown code.
-	/// </summary>
-	static Dictionary<string, int> hi;
-	
 	private void Awake()
 	{
 		// be prepared to handle multiple instances of this class, allow only instance to exit only at a time
