@@ -311,7 +311,7 @@ public class BInputManager : MonoBehaviour
 
         // The new world starts three rows above the highest row reached. SemanticZeroPoint then
         // equals HighestRow.
-        uint targetY = ScoreManager.HighestRow + 3;
+        uint targetY = ScoreManager.HighestRow + ChunkGenerator.OriginYOffset;
 
         //calculate final move destination
         Vector3 dest = PlayerBlock.PlayerToWorldSpace(0, targetY + 1);
@@ -320,12 +320,12 @@ public class BInputManager : MonoBehaviour
         StartCoroutine(shiftyCraneMovement(dest, dummyPlayer, 3.0f));
 
         BDifficultyManager.Instance.IncreaseBaseDifficulty();
-        ChunkGenerator.SemanticZeroPoint = targetY - 3;
+        ChunkGenerator.SemanticZeroPoint = targetY - ChunkGenerator.OriginYOffset;
 
         BWorldRenderer instance = renderThing.AddComponent<BWorldRenderer>();
 
         // Wait until the crane has stopped swinging and the new player block has a visual.
-        while (craneIsShifting || (UnityEngine.Object)Player.PlayerBlock.TransformHandle == null)
+        while (craneIsShifting || Player.PlayerBlock.TransformHandle == null)
             yield return null; //wait for crane to stop moving and load
 
         Destroy(dummyPlayer.GetComponent<AudioListener>());
@@ -419,9 +419,9 @@ public class BInputManager : MonoBehaviour
     {
         // The swing goes at random 500 units left or right and 200 units up or down. It then
         // returns toward the destination, each half taking half of _swingTime.
-        int yPos = UnityEngine.Random.value > 0.5f ? 200 : -200;
-        int xPos = UnityEngine.Random.value > 0.5f ? 500 : -500;
-        iTween.MoveTo(_playerAndCrane, iTween.Hash("x", _playerAndCrane.transform.position.x + xPos, "y", _playerAndCrane.transform.position.y + yPos, "time", _swingTime * 0.5f, "easeType", iTween.EaseType.easeInOutQuad));
+        int yOffset = UnityEngine.Random.value > 0.5f ? 200 : -200;
+        int xOffset = UnityEngine.Random.value > 0.5f ? 500 : -500;
+        iTween.MoveTo(_playerAndCrane, iTween.Hash("x", _playerAndCrane.transform.position.x + xOffset, "y", _playerAndCrane.transform.position.y + yOffset, "time", _swingTime * 0.5f, "easeType", iTween.EaseType.easeInOutQuad));
 
         yield return new WaitForSeconds(_swingTime * 0.5f);
 
@@ -541,11 +541,11 @@ public class BInputManager : MonoBehaviour
         int x = Player.PlayerBlock.x;
         uint y = Player.PlayerBlock.y;
 
-        uint yOffset = 5;
+        uint yOffset = GeneratorValues.MinElevatorTravelDistance;
 
         // The search looks 5 to 10 rows up for a landing block. If none is found, yOffset ends at
         // 11.
-        while (yOffset <= 10)
+        while (yOffset <= GeneratorValues.MaxElevatorTravelDistance)
         {
             targetBlock = World.Instance[x, y + yOffset];
             if (targetBlock != null && targetBlock.isBase<TraversableBlock>() || targetBlock is FloatingBlock)

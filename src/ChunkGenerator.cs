@@ -122,9 +122,7 @@ public class ChunkGenerator
                 (_world.Blocks.ContainsKey(curBlock.x - 1) &&
                  !_world.Blocks[curBlock.x - 1].ContainsKey(curBlock.y)))
             {
-                Chunk chunkHandle = curBlock.ChunkHandle;
-                var fl = new FloatingBlock(curBlock.x, curBlock.y) {ChunkHandle = chunkHandle};
-                toConvert.AddLast(fl);
+                toConvert.AddLast(new FloatingBlock(curBlock.x, curBlock.y) {ChunkHandle = curBlock.ChunkHandle});
             }
         }
 
@@ -178,7 +176,7 @@ public class ChunkGenerator
         foreach (ElevatorBlock elevator in elevators)
         {
             bool found = false;
-            for (uint y = elevator.y + 1 + 5; y <= maxY; y++)
+            for (uint y = elevator.y + 1 + GeneratorValues.MinElevatorTravelDistance; y <= maxY; y++)
             {
                 if (world.Exists(elevator.x, y))
                 {
@@ -197,19 +195,19 @@ public class ChunkGenerator
         // Each chunk gets at most one portal, placed on the top block of a column when that block
         // is walkable or floating and no other portal lies within PortalConstraints of the cell
         // above it.
-        HashSet<Chunk> handle = new HashSet<Chunk>();
+        HashSet<Chunk> chunksWithPortal = new HashSet<Chunk>();
 
         foreach (var col in World.Instance.Blocks)
         {
             uint y = col.Value.Max(bl => bl.Key);
             Block block = World.Instance[col.Key, y];
-            if (handle.Contains(block.ChunkHandle) || blocksOfTypeInBuffer<PortalBlock>(_world, block.x, block.y + 1, GeneratorValues.PortalConstraints))
+            if (chunksWithPortal.Contains(block.ChunkHandle) || blocksOfTypeInBuffer<PortalBlock>(_world, block.x, block.y + 1, GeneratorValues.PortalConstraints))
             {
                 continue;
             }
             if (block.isBase<TraversableBlock>() || block is FloatingBlock)
             {
-                handle.Add(block.ChunkHandle);
+                chunksWithPortal.Add(block.ChunkHandle);
                 World.Instance.AddBlock(new PortalBlock(block.x, block.y + 1));
             }
         }
@@ -383,8 +381,8 @@ public class ChunkGenerator
     private void fillChunkHRHR(Chunk _parent, World _world, int _dir)
     {
         Chunk chunk = createNewChunk(_parent, _dir, 1);
-        float value = UnityEngine.Random.value;
-        HRHRType reward = value <= .33 ? HRHRType.KeyDoor : value <= .66 ? HRHRType.StackOCrates : HRHRType.Elevator;
+        float rewardRoll = UnityEngine.Random.value;
+        HRHRType reward = rewardRoll <= .33 ? HRHRType.KeyDoor : rewardRoll <= .66 ? HRHRType.StackOCrates : HRHRType.Elevator;
         Block rewardTargetBlock = null;
         Block rewardKeyBlock = null;
         int dir = chunk.End.x - chunk.Start.x > 0 ? 1 : -1;
@@ -400,19 +398,19 @@ public class ChunkGenerator
                 {
                     uint actualY = (uint) (_y + h);
                     Block toAdd = null;
-                    Action sub = () =>
+                    Action chooseTopBlock = () =>
                     {
-                        float value1 = UnityEngine.Random.value;
+                        float hazardRoll = UnityEngine.Random.value;
                         // Hazards are capped at two in a row on the top cells. dangerCount resets
                         // only when a walkable block is placed.
                         if (dangerCount < 2)
                         {
-                            if (value1 <= .2f && BDifficultyManager.Instance.CurrentDifficulty.AllowedHazards.Spikes)
+                            if (hazardRoll <= .2f && BDifficultyManager.Instance.CurrentDifficulty.AllowedHazards.Spikes)
                             {
                                 toAdd = new SpikeBlock(_x, actualY);
                                 dangerCount++;
                             }
-                            else if (value1 <= .4 && BDifficultyManager.Instance.CurrentDifficulty.AllowedHazards.Turret)
+                            else if (hazardRoll <= .4 && BDifficultyManager.Instance.CurrentDifficulty.AllowedHazards.Turret)
                             {
                                 toAdd = new TurretBlock(_x, actualY);
                                 dangerCount++;
@@ -434,13 +432,13 @@ public class ChunkGenerator
                             }
                             else
                             {
-                                sub();
+                                chooseTopBlock();
                                 rewardTargetBlock = toAdd;
                             }
                         }
                         else
                         {
-                            sub();
+                            chooseTopBlock();
                             if (chunk.End.x - dir == _x)
                             {
                                 rewardKeyBlock = toAdd;
@@ -499,8 +497,8 @@ public class ChunkGenerator
                     uint actualY = (uint) (_y + h);
                     // Height above the base row, clamped to 0, feeds the difficulty manager before
                     // each block's type is rolled.
-                    uint dif309 = (uint)(actualY < baseRow ? 0 : (int)(actualY - baseRow));
-                    BDifficultyManager.Instance.UpdateMicroValues(dif309);
+                    uint heightAboveBase = (uint)(actualY < baseRow ? 0 : (int)(actualY - baseRow));
+                    BDifficultyManager.Instance.UpdateMicroValues(heightAboveBase);
                     Block toAdd = null;
                     if (h == maxHeight)
                     {
@@ -617,19 +615,19 @@ public class ChunkGenerator
                 continue;
             }
 
-            Block upper = _world[block.x, block.y - 1];
-            Block lower = _world[block.x, block.y + 1];
-            if (Player.PlayerBlock != null && lower == Player.PlayerBlock)
+            Block below = _world[block.x, block.y - 1];
+            Block above = _world[block.x, block.y + 1];
+            if (Player.PlayerBlock != null && above == Player.PlayerBlock)
             {
                 continue;
             }
 
-            if (block is TraversableBlock && lower != null && !(lower is PickupBlock) && !(lower is EnterableBlock))
+            if (block is TraversableBlock && above != null && !(above is PickupBlock) && !(above is EnterableBlock))
             {
-                _world.RemoveBlock(lower);
+                _world.RemoveBlock(above);
             }
 
-            if (upper is TraversableBlock && upper.y > OriginYOffset + SemanticZeroPoint &&
+            if (below is TraversableBlock && below.y > OriginYOffset + SemanticZeroPoint &&
                 !(block is PickupBlock) && !(block is EnterableBlock))
             {
                 _world.RemoveBlock(block);

@@ -57,8 +57,8 @@ public class SaveLoadManager
     private SaveLoadManager()
     {
         this.timeSinceLastFreeGift = DateTime.UtcNow;
-        this.roundsSinceLastEarnOpportunity = 4;
-        this.roundsSinceLastReviveOpportunity = 3;
+        this.roundsSinceLastEarnOpportunity = GiftSpawner.RoundsTillEarnOpportunity;
+        this.roundsSinceLastReviveOpportunity = BGameStateManager.RoundsTillReviveOpportunity;
         this.freeGiftWaitTier = 0;
         this.unlockedSkins = new Skin[1];
         this.currentSkin = Skin.Gumball;
