@@ -44,7 +44,7 @@ public class BProjectileTrainGenerator : MonoBehaviour
       var child = transform.GetChild(i);
       // A scale of -1 in x mirrors balls that move left. All start inactive until the player is in
       // range.
-      child.transform.localScale = new Vector3((int)direction == (int)Direction.Left ? -1 : 1, 1, 1);
+      child.transform.localScale = new Vector3(direction == Direction.Left ? -1 : 1, 1, 1);
       child.gameObject.SetActive(false);
     }
   }
@@ -66,20 +66,19 @@ public class BProjectileTrainGenerator : MonoBehaviour
     }
     if (inRange)
     {
-      int visibilityRangeY = 6 * GameplayCameraSettings.BlockSize;
-      // Although named Y, both values are x positions: only balls within 6 blocks horizontally of
-      // the player stay active.
-      float playerY = Player.PlayerBlock.TransformHandle.position.x;
+      int visibilityRangeX = 6 * GameplayCameraSettings.BlockSize;
+      // Only balls within 6 blocks horizontally of the player stay active.
+      float playerX = Player.PlayerBlock.TransformHandle.position.x;
       for (int i = 0; i < transform.childCount; i++)
       {
         var child = transform.GetChild(i);
-        var childY = child.gameObject.transform.position.x;
-        child.gameObject.SetActive(Mathf.Abs(playerY - childY) < visibilityRangeY);
+        var childX = child.gameObject.transform.position.x;
+        child.gameObject.SetActive(Mathf.Abs(playerX - childX) < visibilityRangeX);
       }
       if (BGameStateManager.CurrentGameState == GameState.Gameplay)
       {
         transform.Translate(Vector2.right
-          * ((int)direction == (int)Direction.Left ? -speed : speed) * Time.deltaTime);
+          * (direction == Direction.Left ? -speed : speed) * Time.deltaTime);
       }
 
       // Once the player has climbed 8 blocks past the train, every ball goes back to the pool.
@@ -96,10 +95,9 @@ public class BProjectileTrainGenerator : MonoBehaviour
 
   private void makeProjectileInstance(int _xPos)
   {
-    GameObject theFirstBoy = null;
-    theFirstBoy = SlimeBallPool.Acquire();
-    theFirstBoy.transform.parent = transform;
+    GameObject ball = SlimeBallPool.Acquire();
+    ball.transform.parent = transform;
     var spawnPos = Block.BlockSpaceToWorldSpace(_xPos, 0);
-    theFirstBoy.transform.localPosition = new Vector2(spawnPos.x, 0);
+    ball.transform.localPosition = new Vector2(spawnPos.x, 0);
   }
 }

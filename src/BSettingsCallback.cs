@@ -39,9 +39,8 @@ public class BSettingsCallback : BUICallback {
     }
 
     public void OnToggleAllowPush() {
-    	bool _result = true;
         // XOR with true flips the flag, so each tap inverts the current setting.
-        GameNotifications.AllowNotifications ^= _result;
+        GameNotifications.AllowNotifications ^= true;
         updateLabelForPush();
         // Saving right after the label update keeps the toggled setting across restarts.
         SaveLoadManager.Save();
@@ -52,8 +51,8 @@ public class BSettingsCallback : BUICallback {
     /// pending notifications stay in step.
     /// </summary>
     void updateLabelForPush() {
-    	bool _result = true;
-    	if (!GameNotifications.AllowNotifications || !_result) {
+    	bool systemAllowsPush = true;
+    	if (!GameNotifications.AllowNotifications || !systemAllowsPush) {
     		GameNotifications.AllowNotifications = false;
 	    	GameNotifications.ClearNotifications();
 	    	NotificationButtonText.text = offText;
@@ -62,7 +61,7 @@ public class BSettingsCallback : BUICallback {
     	}
 
     	// show ios settings option to enable notifications
-    	if (!_result && !justLaunched) {
+    	if (!systemAllowsPush && !justLaunched) {
     		iOSPushNotesOffLauncher.LaunchWidget();
     	}
         // Cleared after the first call from Start, so only later taps count as user actions.
